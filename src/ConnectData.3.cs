@@ -35,7 +35,7 @@ public partial class ConnectData : MonoBehaviour
         WriteToUI((dynamic)settingsAndVariable.Item1, (dynamic)settingsAndVariable.Item2);
     }
 
-    private Tuple<object,object> GetSettingsAndVariable(bool deriveFromCurrent)
+    private Tuple<dynamic,dynamic> GetSettingsAndVariable(bool deriveFromCurrent)
     {
         dynamic settings = null;
         dynamic variable = null;

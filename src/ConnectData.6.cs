@@ -48,6 +48,4 @@ public partial class ConnectData : MonoBehaviour
         public string option;
         public bool turnedOn;
     }
-
-    public delegate void OnDropDownMenuAttributeChangeHandler();
 }

@@ -11,7 +11,7 @@ public partial class ConnectData : MonoBehaviour
     public PlayerPropertiesDropdown PatientSettings;
     public NetworkSettingsPropertiesDropdown NetworkSettings;
     public ApplicationSettingsPropertiesDropdown ApplicationSettings;
-    object UIElement;
+    dynamic UIElement;
 
     private void OnEnable()
     {

@@ -139,12 +139,12 @@ public class ConnectionManager : MonoBehaviour
     {
 
     }
+}
 
-    public enum ConnectionState
-    {
-        Disconnected = 0,
-        Disconnecting = 1,
-        Connected = 2,
-        Connecting = 3,
-    }
+public enum ConnectionState
+{
+    Disconnected = 0,
+    Disconnecting = 1,
+    Connected = 2,
+    Connecting = 3,
 }

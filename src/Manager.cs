@@ -253,7 +253,7 @@ public class Manager : MonoBehaviour
             {
                 // Stopping mid-session pauses while the timer still has time left and finishes it
                 // once the timer has run out.
-                if( TimerState == TimerState.Running || TimerState == TimerState.Stopped )
+                if( TimerState == TimerState.Running || TimerState == TimerState.Paused )
                 {
                     TherapySessionPause();
                 }

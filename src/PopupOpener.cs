@@ -27,3 +27,20 @@ public class PopupOpener : MonoBehaviour
         popupPrefab.GetComponent<Popup>().Open();
     }
 }
+
+
+/// <summary>
+/// A system-level pop-up that PopupOpener activates at zero scale.
+/// </summary>
+public class Popup : MonoBehaviour
+{
+    public void Open()
+    {
+        transform.localScale = Vector3.one;
+    }
+
+    public void Close()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -71,7 +71,7 @@ public class ServerMessageHandler : MonoBehaviour
                     args.ErrorContext.Handled = true;
                 }
             };
-            string keyCode = JsonConvert.DeserializeObject<SaveLoadManager.ExportableKeyCode>(msg, settings)?.KeyCodeID;
+            string keyCode = JsonConvert.DeserializeObject<SaveLoadManager.ExportableKeyCode?>(msg, settings)?.KeyCodeID;
             if (keyCode != null)
             {
                 keyCodeQueue.Enqueue(keyCode);
@@ -95,7 +95,8 @@ public class ServerMessageHandler : MonoBehaviour
                 // the main thread in arrival order.
                 while (keyCodeQueue.Count > 0)
                 {
-                    OnKeyCodeMessageReceive?.Invoke(keyCodeQueue.Dequeue());
+                    string keyCode = keyCodeQueue.Dequeue();
+                    OnKeyCodeMessageReceive?.Invoke(keyCode);
                 }
             }
         }
@@ -109,7 +110,8 @@ public class ServerMessageHandler : MonoBehaviour
             {
                 while (gameControllerQueue.Count > 0)
                 {
-                    OnGameControllerUpdateMainThread?.Invoke(gameControllerQueue.Dequeue());
+                    RGaitController gameCtrl = gameControllerQueue.Dequeue();
+                    OnGameControllerUpdateMainThread?.Invoke(gameCtrl);
                 }
             }
         }
