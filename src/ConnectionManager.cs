@@ -69,14 +69,11 @@ public class ConnectionManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// StartCoroutine only begins the request, so ServerMessage is read before this response
-    /// arrives. Deserialization sees the previous value, or null on the first call.
+    /// Reads the credentials from the answer to the request that Connect has waited for; a failed
+    /// request leaves ServerMessage null, so deserialization fails and null is returned.
     /// </summary>
     private WebSocketCredentials GetWebSocketCredentials()
     {
-        NetworkSettings settings = Manager.Instance.NetworkSettings;
-        string message = GenerateClientMessage(settings.Parameter);
-        StartCoroutine(GetRequest(message));
         try
         {
             WebSocketCredentials wsc = JsonConvert.DeserializeObject<WebSocketCredentials>(ServerMessage);
@@ -96,11 +93,17 @@ public class ConnectionManager : MonoBehaviour
     }
     public void Connect()
     {
+        StartCoroutine(ConnectWhenAnswered());
+    }
+    private IEnumerator ConnectWhenAnswered()
+    {
         if(DeviceConnectionState == ConnectionState.Disconnected)
         {
             // Connecting blocks a second Connect until this call sets the state to Connected or
             // Disconnected.
             DeviceConnectionState = ConnectionState.Connecting;
+            _serverMessage = null;
+            yield return GetRequest(GenerateClientMessage(Manager.Instance.NetworkSettings.Parameter));
             wsCredentials = GetWebSocketCredentials();
             if (wsCredentials != null)
             {
@@ -133,11 +136,19 @@ public class ConnectionManager : MonoBehaviour
     }
     public void Disconnect()
     {
-
+        if (DeviceConnectionState == ConnectionState.Connected)
+        {
+            DeviceConnectionState = ConnectionState.Disconnecting;
+            WsManager.Disconnect();
+        }
+        DeviceConnectionState = ConnectionState.Disconnected;
     }
+    /// <summary>
+    /// The status arrives in ServerMessage once the request has answered.
+    /// </summary>
     public void RequestSOMStatus()
     {
-
+        StartCoroutine(GetRequest(GenerateClientMessage("WebSystem?Req=SOMStatus")));
     }
 }
 

@@ -57,7 +57,7 @@ public class ServerMessageHandler : MonoBehaviour
         }
     }
 
-    private void QueueKeyCodeMessage(string msg)
+    public void QueueKeyCodeMessage(string msg)
     {
         lock (keyCodeQueueLock)
         {

@@ -84,6 +84,12 @@ public class WsManager
     /// </summary>
     private void OnMessageRecieve(string jsonstring)
     {
+        // A key-code message from the device goes to the key-code queue; status frames go on below.
+        if (jsonstring.Contains("\"KeyCodeID\""))
+        {
+            ServerMessageHandler.Instance.QueueKeyCodeMessage(jsonstring);
+            return;
+        }
         try
         {
             DateTime incomingServerMessageTime = DateTime.Now;

@@ -1,0 +1,100 @@
+using Newtonsoft.Json.Linq;
+using RGaitDevice;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ConnectionTests : SceneTest
+{
+    private readonly int port = FreePort();
+    private readonly Device device;
+
+    public ConnectionTests()
+    {
+        device = new Device(port, FreePort());
+        device.Start();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        device.Dispose();
+    }
+
+    private int SessionSeenByDevice() => (int)JObject.Parse(device.LastClientMessage)["Session"][0];
+
+    [Fact]
+    public void StartConnectsAndExchangesFramesUntilSilenceOrDisconnect()
+    {
+        Manager manager = StartCore(port);
+
+        // Manager.Start connects after a second: credentials over HTTP, then the web socket.
+        Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected && manager.rgController.SystemPP.statusCode == 448));
+        Assert.True(RunUntil(() => device.MessagesReceived > 3));
+        Assert.NotEqual(0, manager.clientMessage.GetSessionId());
+        Assert.Equal(manager.clientMessage.GetSessionId(), SessionSeenByDevice());
+
+        // A frame loop that saw no status frame for over a second drops the link.
+        Host.Frame(1.1f);
+        Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Disconnected));
+        RunUntil(() => false, 0.5);
+
+        GlobalSettingsUI globalSettings = DataPanelTests.Build();
+        Text label = ((Button)Get(globalSettings, "connectBtn")).GetComponentInChildren<Text>();
+        globalSettings.ConnectBtnHandler();
+        Assert.True(RunUntil(() => label.text == "DISCONNECT" && manager.ConnectionState == ConnectionState.Connected));
+        globalSettings.ConnectBtnHandler();
+        Assert.True(RunUntil(() => label.text == "CONNECT" && manager.ConnectionState == ConnectionState.Disconnected));
+        int received = device.MessagesReceived;
+        RunUntil(() => false, 0.3);
+        Assert.Equal(received, device.MessagesReceived);
+    }
+
+    [Fact]
+    public void RefusedConnectionEndsDisconnectedAndRetriesStopWhenTheBudgetIsSpent()
+    {
+        Manager manager = StartCore(FreePort(), autoConnect: true);
+
+        Assert.True(RunUntil(() => manager.ReconnectionTries == 0 && manager.ConnectionState == ConnectionState.Disconnected, 20, 0.5f));
+        RunUntil(() => false, 1, 0.5f);
+        Assert.Equal(0, manager.ReconnectionTries);
+        Assert.Equal(ConnectionState.Disconnected, manager.ConnectionState);
+    }
+
+    [Fact]
+    public void ConnectionManagerConnectsRequestsStatusAndDisconnects()
+    {
+        StartCore(port);
+        ConnectionManager connection = Add<ConnectionManager>("ConnectionManager");
+
+        connection.Connect();
+        Assert.True(RunUntil(() => connection.DeviceConnectionState == ConnectionState.Connected));
+        Assert.Contains("\"Port\"", connection.ServerMessage);
+        Assert.True(RunUntil(() => device.MessagesReceived > 3));
+
+        connection.RequestSOMStatus();
+        Assert.True(RunUntil(() => connection.ServerMessage.Contains("\"SW\"")));
+
+        connection.Disconnect();
+        Assert.Equal(ConnectionState.Disconnected, connection.DeviceConnectionState);
+    }
+
+    [Fact]
+    public void KeyCodeTypedOnTheDeviceChangesTheBoundControl()
+    {
+        Manager manager = StartCore(port);
+        GameObject go = Inactive("SpeedSlider");
+        Slider slider = go.AddComponent<Slider>();
+        ConnectData data = go.AddComponent<ConnectData>();
+        data.PatientSettings.editable = data.PatientSettings.turnedOn = true;
+        data.PatientSettings.option = nameof(Player.drv1Speed);
+        data.KeyCodeID = "Speed";
+        go.SetActive(true);
+        Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected));
+
+        device.TypeLine("Speed:35");
+
+        Assert.True(RunUntil(() => slider.value == 35));
+        Assert.Equal(35, manager.TempPlayer.drv1Speed);
+    }
+}
