@@ -76,9 +76,8 @@ public class ClientMessage
     /// </summary>
     public void SetUICoor(float[] coor)
     {
-        // Coordinate arrays longer than two are rejected. A shorter array fails the range check
-        // below with IndexOutOfRangeException.
-        if(coor.Length > 2 || coor.Length < 0)
+        // Coordinate arrays of any length other than two are rejected.
+        if(coor.Length != 2)
         {
             throw new System.ArgumentOutOfRangeException("coor must be an array of length 2");
         }
@@ -155,10 +154,10 @@ public class ClientMessage
     }
     public void SetDrv3Phase(int value)
     {
-        // Phase accepts -90 to 90. The exception text shows a different range.
+        // Phase accepts -90 to 90.
         if (value < -90 || value > 90)
         {
-            throw new System.ArgumentOutOfRangeException("value must be between 0-50");
+            throw new System.ArgumentOutOfRangeException("value must be between -90-90");
         }
         Drv3[2] = value;
         Manager.Instance.TempPlayer.Drv3Phase = value;
@@ -191,7 +190,7 @@ public class ClientMessage
         // Amplitude is limited to 0-25 here, half of Drv3's 0-50.
         if (value < 0 || value > 25)
         {
-            throw new System.ArgumentOutOfRangeException("value must be between 0-50");
+            throw new System.ArgumentOutOfRangeException("value must be between 0-25");
         }
         Drv7[1] = value;
         Manager.Instance.TempPlayer.Drv7Amp = value;
@@ -200,7 +199,7 @@ public class ClientMessage
     {
         if (value < -90 || value > 90)
         {
-            throw new System.ArgumentOutOfRangeException("value must be between 0-50");
+            throw new System.ArgumentOutOfRangeException("value must be between -90-90");
         }
         Drv7[2] = value;
         Manager.Instance.TempPlayer.Drv7Phase = value;
@@ -212,10 +211,9 @@ public class ClientMessage
     }
     public void SetDeloadSetpoint(int value)
     {
-        // Accepts 0-100 although the message says 0-80.
         if (value < 0 || value > 100)
         {
-            throw new System.ArgumentOutOfRangeException("value must be between 0-80");
+            throw new System.ArgumentOutOfRangeException("value must be between 0-100");
         }
         Dld[1] = value;
     }

@@ -54,8 +54,8 @@ public abstract class RatingValue
             MovAvgValue = (summedUp / count);
         }
 
-        //process values per cycle
-        if (cyclePosition > lastCyclePos)
+        //process values per cycle; only a lower position is a wrap to a new cycle
+        if (cyclePosition >= lastCyclePos)
         {
             if (!Single.IsNaN(RTValue))
                 cycleValuesQueue.Enqueue(RTValue);
@@ -87,7 +87,6 @@ public abstract class RatingValue
                 cycleValuesQueue.Enqueue(RTValue);
         }
 
-        // Equal consecutive positions also count as a cycle wrap.
         lastCyclePos = cyclePosition;
     }
 }

@@ -35,7 +35,6 @@ public class TrackingParameters
             TherapyDuration = TherapyDuration.Add(TimeSpan.FromSeconds(Time.deltaTime));
             TrackingData trackingData = Manager.Instance.rgController.TrackingData;
 
-            // Distance is checked only when the step count changes.
             if (oldTherapySteps != trackingData.NumberOfSteps)
             {
                 if (oldTherapySteps != -1)
@@ -53,16 +52,17 @@ public class TrackingParameters
                         deltaSteps = trackingData.NumberOfSteps;
                     }
                 }
-                if (oldTherapyDistance >= 0)
+            }
+            // Distance is counted every frame, since it also grows between steps.
+            if (oldTherapyDistance >= 0)
+            {
+                deltaDistance = trackingData.TrackDistance - oldTherapyDistance;
+                if (deltaDistance > 0)
+                    TherapyDistance = TherapyDistance + deltaDistance;
+                else if (deltaDistance < 0)
                 {
-                    deltaDistance = trackingData.TrackDistance - oldTherapyDistance;
-                    if (deltaDistance > 0)
-                        TherapyDistance = TherapyDistance + deltaDistance;
-                    else if (deltaDistance < 0)
-                    {
-                        TherapyDistance = TherapyDistance + trackingData.TrackDistance;
-                        deltaDistance = trackingData.TrackDistance;
-                    }
+                    TherapyDistance = TherapyDistance + trackingData.TrackDistance;
+                    deltaDistance = trackingData.TrackDistance;
                 }
             }
             // Baseline is refreshed every frame while running, so pauses do not count.

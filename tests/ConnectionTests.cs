@@ -17,8 +17,9 @@ public class ConnectionTests : SceneTest
 
     public override void Dispose()
     {
-        base.Dispose();
         device.Dispose();
+        RunUntil(() => Manager.Instance.ConnectionState == ConnectionState.Disconnected, 3);
+        base.Dispose();
     }
 
     private int SessionSeenByDevice() => (int)JObject.Parse(device.LastClientMessage)["Session"][0];

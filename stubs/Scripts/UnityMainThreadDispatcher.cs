@@ -9,9 +9,13 @@ public class UnityMainThreadDispatcher : MonoBehaviour
     private static UnityMainThreadDispatcher instance;
     private readonly Queue<Action> executionQueue = new Queue<Action>();
 
+    /// <summary>
+    /// Once a dispatcher has been in the scene it stays reachable, so threads that outlive it queue
+    /// into it instead of failing.
+    /// </summary>
     public static bool Exists()
     {
-        return instance != null;
+        return !(instance is null);
     }
 
     public static UnityMainThreadDispatcher Instance()
