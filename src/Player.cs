@@ -196,7 +196,7 @@ public class Player
         String IDString = "0000";
 
         string[] files = Directory.GetFiles(SavePathForPlayers);
-        IEnumerable<string> withoutMetaFiles = files.Where(o => !o.Contains(".meta"));
+        IEnumerable<string> withoutMetaFiles = files.Where(o => !o.Contains(".meta")).OrderBy(o => o, StringComparer.Ordinal);
 
         foreach (var fileName in withoutMetaFiles.Select(Path.GetFileName))
         {
@@ -207,9 +207,8 @@ public class Player
 
             int.TryParse(IDFileName, out int IDFileNameVal);
 
-            // The ID only advances when a file matches the current candidate, so the result
-            // depends on file order. With files 0000, 0001, 0002 in that order the result is 0003;
-            // in the order 0001, 0000 it is 0001.
+            // The ID only advances when a file matches the current candidate, so the names are
+            // taken in order: with files 0000, 0001, 0002 the result is 0003.
             if (IDFileNameVal == pNewUniqueID)
             {
                 pNewUniqueID = IDFileNameVal + 1;

@@ -636,7 +636,8 @@ public class SaveLoadManager : MonoBehaviour
         // add it to TempPlayerSessions, but only once all Sessions are loaded and checked, otherwise this function would be called multiple times on Sessions itself ... recursive loop
         if (Directory.Exists(playerIDSessionDirectory))
         {
-            foreach (string file in Directory.GetFiles(playerIDSessionDirectory).Where(o => !o.Contains(".meta")))
+            // Names sort by session time, so the list is oldest first.
+            foreach (string file in Directory.GetFiles(playerIDSessionDirectory).Where(o => !o.Contains(".meta")).OrderBy(o => o, StringComparer.Ordinal))
             {
                 string onlyName = Path.GetFileName(file);
 
