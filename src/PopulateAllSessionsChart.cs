@@ -242,8 +242,8 @@ public class PopulateAllSessionsChart : MonoBehaviour
         // Timespan can only be cast to string explicitly
         if (value is TimeSpan)
         {
-            // TotalMinutes is rounded by the "00" format, e.g. 90 seconds gives "02:30".
-            CorrectAmount = ((TimeSpan)value).TotalMinutes.ToString("00") + ":" + ((TimeSpan)value).Seconds.ToString("00");
+            // Whole minutes, e.g. 90 seconds gives "01:30".
+            CorrectAmount = ((int)((TimeSpan)value).TotalMinutes).ToString("00") + ":" + ((TimeSpan)value).Seconds.ToString("00");
             // TimeSpan values are scaled in milliseconds, so maxValue must come from the same unit
             // for bar heights and scale labels to match.
             value = (float)((TimeSpan)value).TotalMilliseconds;
@@ -288,7 +288,7 @@ public class PopulateAllSessionsChart : MonoBehaviour
             // Scale labels count down from the top: with maxValue 100 and 5 labels, index 0 shows
             // 100 and index 4 shows 20, and no zero label is produced.
             value = TimeSpan.FromMilliseconds(maxValue / YArraySize * (YArraySize - i));
-            YValue = ((TimeSpan)value).TotalMinutes.ToString("00") + ":" + ((TimeSpan)value).Seconds.ToString("00");
+            YValue = ((int)((TimeSpan)value).TotalMinutes).ToString("00") + ":" + ((TimeSpan)value).Seconds.ToString("00");
         }
         else
         {

@@ -104,9 +104,9 @@ public class PopulateCharts : MonoBehaviour
     // Recreate Charts if Sessions from inventory have been loaded
     private void CreateChartsAfterLoad()
     {
-        // Emptying sessionData lets the one-session chart rebuild its data from the newly loaded
-        // session.
-        sessionData.Clear();
+        // A new list lets the one-session chart rebuild its data from the newly loaded session;
+        // the old one may be the current session's own tick list, so it is not cleared.
+        sessionData = new List<Session.SessionTickData>();
         StartCoroutine(InitializeAllValues());
     }
 
@@ -366,7 +366,7 @@ public class PopulateCharts : MonoBehaviour
 
         if (value is TimeSpan)
         {
-            CorrectAmount = value.TotalMinutes.ToString("00") + ":" + value.Seconds.ToString("00");
+            CorrectAmount = ((int)value.TotalMinutes).ToString("00") + ":" + value.Seconds.ToString("00");
             // TimeSpan measures are compared in milliseconds, so maxValue must come from the same
             // unit for heights to match.
             value = (float)value.TotalMilliseconds;
@@ -418,7 +418,7 @@ public class PopulateCharts : MonoBehaviour
 
         if (value is TimeSpan)
         {
-            CorrectAmount = value.TotalMinutes.ToString("00") + ":" + value.Seconds.ToString("00");
+            CorrectAmount = ((int)value.TotalMinutes).ToString("00") + ":" + value.Seconds.ToString("00");
             value = (float)value.TotalMilliseconds;
         }
         else
@@ -441,7 +441,7 @@ public class PopulateCharts : MonoBehaviour
         // Check if tick in milliseconds has passed one Minute
         if(((Int32)(XValueTimePassedInMilliseconds * 100) % 10000) <= tickDifferenceInMilliseconds)
         {
-            XValue = middleTimeOfBars.TotalMinutes.ToString("00") + ":" + middleTimeOfBars.Seconds.ToString("00"); ;
+            XValue = ((int)middleTimeOfBars.TotalMinutes).ToString("00") + ":" + middleTimeOfBars.Seconds.ToString("00"); ;
         }
         else
         {
@@ -483,7 +483,7 @@ public class PopulateCharts : MonoBehaviour
             // with no 0 label.
             value = TimeSpan.FromMilliseconds((maxValue / YArraySize * (YArraySize - i)));
 
-            YValue = value.TotalMinutes.ToString("00") + ":" + value.Seconds.ToString("00");
+            YValue = ((int)value.TotalMinutes).ToString("00") + ":" + value.Seconds.ToString("00");
         }
         else
         {

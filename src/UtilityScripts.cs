@@ -181,9 +181,9 @@ public static class UtilityScripts
     }
 
     /// <summary>
-    /// Adjacent pairs are merged. Distance and steps are summed because they are totals.
-    /// Percentages and speed are averaged because they are rates. The merged tick keeps the time of
-    /// its first reading.
+    /// Adjacent pairs are merged. Distance and steps are running totals, so the merged tick keeps the
+    /// later reading's. Percentages and speed are averaged because they are rates. The merged tick
+    /// keeps the time of its first reading.
     /// </summary>
     public static List<Session.SessionTickData> ResizeToHalf(List<Session.SessionTickData> origCollection)
     {
@@ -195,8 +195,8 @@ public static class UtilityScripts
         {
             Session.SessionTickData item = default(Session.SessionTickData);
             item.TimeOfRecord = origCollection[i * 2].TimeOfRecord; // first of the the two in whole
-            item.TrackDistance = origCollection[i * 2].TrackDistance + origCollection[i * 2+1].TrackDistance;
-            item.NumberOfSteps = origCollection[i * 2].NumberOfSteps + origCollection[i * 2+1].NumberOfSteps;
+            item.TrackDistance = origCollection[i * 2+1].TrackDistance;
+            item.NumberOfSteps = origCollection[i * 2+1].NumberOfSteps;
             item.WeightSupport = (origCollection[i * 2].WeightSupport + origCollection[i * 2+1].WeightSupport)/2;
             item.TotalLegActivity = (origCollection[i * 2].TotalLegActivity + origCollection[i * 2+1].TotalLegActivity)/2;
             item.LeftLegActivity = (origCollection[i * 2].LeftLegActivity + origCollection[i * 2+1].LeftLegActivity)/2;

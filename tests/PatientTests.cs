@@ -29,8 +29,8 @@ public class PatientTests : SceneTest
         prefab.AddComponent<PanelHandler>();
         Add<Text>("PlayerName", prefab.transform);
         Add<Text>("SessionAmount", prefab.transform);
-        tab.LoadPlayerButton = Button<CustomButton>("Load", prefab.transform, "LoadPlayer").GetComponent<CustomButton>();
-        tab.DeletePlayerButton = Button<CustomButton>("Delete", prefab.transform, "DeletePlayer").GetComponent<CustomButton>();
+        tab.LoadPlayerButton = Button<TintedButton>("Load", prefab.transform, "LoadPlayer").GetComponent<CustomButton>();
+        tab.DeletePlayerButton = Button<AnimatedButton>("Delete", prefab.transform, "DeletePlayer").GetComponent<CustomButton>();
         return prefab;
     }
 
@@ -41,8 +41,8 @@ public class PatientTests : SceneTest
         prefab.AddComponent<PanelHandler>();
         foreach (string text in new[] { "SessionDate", "SessionTime", "SessionDuration", "SessionAvgSpeed", "SessionWalkedDistance" })
             Add<Text>(text, prefab.transform);
-        tab.LoadSessionButton = Button<CustomButton>("Load", prefab.transform, "LoadSession").GetComponent<CustomButton>();
-        tab.DeleteSessionButton = Button<CustomButton>("Delete", prefab.transform, "DeleteSession").GetComponent<CustomButton>();
+        tab.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "LoadSession").GetComponent<CustomButton>();
+        tab.DeleteSessionButton = Button<AnimatedButton>("Delete", prefab.transform, "DeleteSession").GetComponent<CustomButton>();
         return prefab;
     }
 
@@ -52,7 +52,7 @@ public class PatientTests : SceneTest
         var bar = prefab.AddComponent<XChartBarAllSessions>();
         bar.CorrectAmount = Add<Text>("CorrectAmount", prefab.transform);
         bar.XValue = Add<Text>("XValue", prefab.transform);
-        bar.LoadSessionButton = Button<CustomButton>("Load", prefab.transform, "ChartBar").GetComponent<CustomButton>();
+        bar.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "ChartBar").GetComponent<CustomButton>();
         return prefab;
     }
 
@@ -74,6 +74,7 @@ public class PatientTests : SceneTest
     private static PopulatePlayersOrSessions List(PopulatePlayersOrSessions.tabType type, GameObject prefab)
     {
         GameObject go = Inactive(type + "List");
+        go.AddComponent<ScrollRect>();
         var list = go.AddComponent<PopulatePlayersOrSessions>();
         list.TabType = type;
         list.PrefabToPopulate = prefab;
@@ -131,6 +132,8 @@ public class PatientTests : SceneTest
         Assert.Equal(new[] { "<No Patient>", "Anna Smith" }, Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name));
         var annaTab = content.GetChild(1).GetComponent<SelectionTabPlayer>();
         Assert.Equal("LoadPlayer_0001", annaTab.LoadPlayerButton.KeyCodeID);
+        Assert.Same(list.GetComponent<ScrollRect>(), ((TintedButton)annaTab.LoadPlayerButton).ScrollRect);
+        Assert.Same(list.GetComponent<ScrollRect>(), ((AnimatedButton)annaTab.DeletePlayerButton).ScrollRect);
         Assert.False(content.GetChild(0).GetComponent<SelectionTabPlayer>().DeletePlayerButton.gameObject.activeSelf);
 
         // Editing the name and confirming writes the file anew under the same ID.
@@ -231,15 +234,8 @@ public class PatientTests : SceneTest
         Frames(3);
         Assert.False(Directory.Exists(Path.Combine(Players, "0001_Sessions")));
 
-        foreach (var start in new[] { new DateTime(2026, 12, 2, 9, 5, 0), new DateTime(2026, 11, 30, 14, 45, 0), new DateTime(2026, 12, 1, 10, 30, 0), new DateTime(2026, 12, 3, 16, 0, 0) })
-        {
-            manager.TempSession = new Session();
-            manager.TempSession.SessionTickDataList.Add(new Session.SessionTickData { TimeOfRecord = start, SpeedSteps = start.Day });
-            manager.TrackingParameters.TherapyDistance = start.Day;
-            SaveLoadManager.Instance.SaveSession();
-            Assert.True(RunUntil(() => File.Exists(Path.Combine(Players, "0001_Sessions", "0001_" + start.ToString("yyyyMMdd-HHmm") + ".asset"))));
-            Frames(2);
-        }
+        SaveSessions(manager, (new DateTime(2026, 12, 2, 9, 5, 0), 2, 2), (new DateTime(2026, 11, 30, 14, 45, 0), 30, 30),
+            (new DateTime(2026, 12, 1, 10, 30, 0), 1, 1), (new DateTime(2026, 12, 3, 16, 0, 0), 3, 3));
         Assert.Equal("0001_004_Anna.asset", PlayerFiles()[1]);
 
         PopulatePlayersOrSessions list = List(PopulatePlayersOrSessions.tabType.Sessions, sessionTab);

@@ -232,7 +232,8 @@ namespace UnityEngine
         internal static void Send(Component c, string name, params object[] args)
         {
             MethodInfo method = methods.GetOrAdd((c.GetType(), name), key => Find(key.Item1, key.Item2, args.Length));
-            if (method == null)
+            // Outside play mode only OnValidate and the scripts marked ExecuteInEditMode run.
+            if (method == null || (!Application.isPlaying && name != "OnValidate" && !c.GetType().IsDefined(typeof(ExecuteInEditMode), true)))
                 return;
             try
             {
