@@ -6,20 +6,13 @@ using Xunit;
 
 public class ConnectionTests : SceneTest
 {
-    private readonly int port = FreePort();
     private readonly Device device;
+    private readonly int port;
 
     public ConnectionTests()
     {
-        device = new Device(port, FreePort());
-        device.Start();
-    }
-
-    public override void Dispose()
-    {
-        device.Dispose();
-        RunUntil(() => Manager.Instance.ConnectionState == ConnectionState.Disconnected, 3);
-        base.Dispose();
+        device = StartDevice();
+        port = device.HttpPort;
     }
 
     private int SessionSeenByDevice() => (int)JObject.Parse(device.LastClientMessage)["Session"][0];

@@ -29,36 +29,32 @@ public class DataPanelTests : SceneTest
     [Fact]
     public void PanelFillsFromTheDeviceAndSendsTheTareButtons()
     {
-        int port = FreePort();
-        using (var device = new Device(port, FreePort()))
-        {
-            device.Start();
-            Manager manager = StartCore(port, url: "localhost");
-            GlobalSettingsUI ui = Build();
-            var group = (CustomToggleGroup)Get(ui, "liftWeightDisplaySettingsToggleGroup");
-            group.OnValueChanged.AddListener(value => ui.LiftWeightDisplaySettingsToggleGroupHandler());
+        Device device = StartDevice();
+        Manager manager = StartCore(device.HttpPort, url: "localhost");
+        GlobalSettingsUI ui = Build();
+        var group = (CustomToggleGroup)Get(ui, "liftWeightDisplaySettingsToggleGroup");
+        group.OnValueChanged.AddListener(value => ui.LiftWeightDisplaySettingsToggleGroupHandler());
 
-            Assert.True(RunUntil(() => ui.Revision.text == "Revision: R-GAIT device stand-in" && ui.FootplateLoadTexts[0].text == "75"));
-            Assert.Equal("SOM9651 RT App Ver.: 0.0.0-standin (0)", ui.Som9651RealTimeApplicationVersion.text);
-            Assert.StartsWith("SOM Status: {", ui.SomStatusFullOutputText.text);
-            Assert.Equal("75 Kg", ((Text)Get(ui, "weightOnFootplates")).text);
-            Assert.Contains("\"Sync\"", ui.JsonTextField.text);
-            Assert.Equal("App Version: 1.0", ui.AppVersionText.text);
+        Assert.True(RunUntil(() => ui.Revision.text == "Revision: R-GAIT device stand-in" && ui.FootplateLoadTexts[0].text == "75"));
+        Assert.Equal("SOM9651 RT App Ver.: 0.0.0-standin (0)", ui.Som9651RealTimeApplicationVersion.text);
+        Assert.StartsWith("SOM Status: {", ui.SomStatusFullOutputText.text);
+        Assert.Equal("75 Kg", ((Text)Get(ui, "weightOnFootplates")).text);
+        Assert.Contains("\"Sync\"", ui.JsonTextField.text);
+        Assert.Equal("App Version: 1.0", ui.AppVersionText.text);
 
-            var tare = (CustomButton)Get(ui, "tareLiftBtn");
-            tare.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
-            Assert.True(RunUntil(() => device.LastClientMessage.Contains("\"Tar\":[1,0,0]")));
-            tare.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
-            Assert.True(RunUntil(() => device.LastClientMessage.Contains("\"Tar\":[0,0,0]")));
+        var tare = (CustomButton)Get(ui, "tareLiftBtn");
+        tare.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
+        Assert.True(RunUntil(() => device.LastClientMessage.Contains("\"Tar\":[1,0,0]")));
+        tare.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
+        Assert.True(RunUntil(() => device.LastClientMessage.Contains("\"Tar\":[0,0,0]")));
 
-            Assert.True(group.Toggles[0].isOn);
-            group.Toggles[1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
-            Assert.Equal(WeightSupportDisplay.Percent, manager.ApplicationSettings.WeightSupportDisplay);
-            Assert.False(group.Toggles[0].isOn);
-            manager.ApplicationSettings.WeightSupportDisplay = WeightSupportDisplay.Kilogram;
-            SaveLoadManager.Instance.SaveApplicationSettings();
-            Assert.True(group.Toggles[0].isOn);
-            Assert.Equal(0, group.Value);
-        }
+        Assert.True(group.Toggles[0].isOn);
+        group.Toggles[1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        Assert.Equal(WeightSupportDisplay.Percent, manager.ApplicationSettings.WeightSupportDisplay);
+        Assert.False(group.Toggles[0].isOn);
+        manager.ApplicationSettings.WeightSupportDisplay = WeightSupportDisplay.Kilogram;
+        SaveLoadManager.Instance.SaveApplicationSettings();
+        Assert.True(group.Toggles[0].isOn);
+        Assert.Equal(0, group.Value);
     }
 }

@@ -62,24 +62,20 @@ public class LogTests : SceneTest
     [Fact]
     public void MessageLogHoldsServerAndClientMessagesAndIsFlushedOnQuit()
     {
-        int port = FreePort();
-        using (var device = new Device(port, FreePort()))
-        {
-            device.Start();
-            Manager manager = StartCore(port);
-            Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected));
-            manager.ApplicationSettings.LogServerMessages = manager.ApplicationSettings.LogClientMessages = true;
-            RunUntil(() => false, 0.5);
+        Device device = StartDevice();
+        Manager manager = StartCore(device.HttpPort);
+        Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected));
+        manager.ApplicationSettings.LogServerMessages = manager.ApplicationSettings.LogClientMessages = true;
+        RunUntil(() => false, 0.5);
 
-            Host.Quit();
+        Host.Quit();
 
-            string folder = Path.Combine(DataPath, "LogFiles", "Messages");
-            Assert.True(RunUntil(() => Directory.GetFiles(folder).Length == 1));
-            string[] lines = null;
-            Assert.True(RunUntil(() => (lines = File.ReadAllLines(Directory.GetFiles(folder)[0])).Length > 4));
-            Assert.Contains(": Server: {\"Ti\"", lines[0]);
-            Assert.Contains(": Client: {\"Session\"", lines[1]);
-            manager.ApplicationSettings.LogServerMessages = manager.ApplicationSettings.LogClientMessages = false;
-        }
+        string folder = Path.Combine(DataPath, "LogFiles", "Messages");
+        Assert.True(RunUntil(() => Directory.GetFiles(folder).Length == 1));
+        string[] lines = null;
+        Assert.True(RunUntil(() => (lines = File.ReadAllLines(Directory.GetFiles(folder)[0])).Length > 4));
+        Assert.Contains(": Server: {\"Ti\"", lines[0]);
+        Assert.Contains(": Client: {\"Session\"", lines[1]);
+        manager.ApplicationSettings.LogServerMessages = manager.ApplicationSettings.LogClientMessages = false;
     }
 }

@@ -34,6 +34,7 @@ namespace RGaitDevice
         private double distance;
         private double trackSeconds;
 
+        public int HttpPort => httpPort;
         public int MessagesReceived { get; private set; }
         public string LastClientMessage => lastClientMessage.ToString(Formatting.None);
 

@@ -54,8 +54,7 @@ namespace UnityEngine
                 if (!call.owner.destroyed)
                     Lifecycle.Send(call.owner, call.method);
             }
-            foreach (var obj in pendingDestroy.ToList())
-                DestroyNow(obj);
+            DestroyNow(pendingDestroy.ToArray());
             pendingDestroy.Clear();
             Input.mouseButtonsDown.Clear();
         }
@@ -85,8 +84,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (var go in Scene.Where(g => g.transform.parent == null).ToList())
-                DestroyNow(go);
+            DestroyNow(Scene.Where(g => g.transform.parent == null).ToArray());
             Scene.Clear();
             coroutines.Clear();
             invokes.Clear();
@@ -178,15 +176,36 @@ namespace UnityEngine
                 pendingDestroy.Add(obj);
         }
 
-        private static void DestroyNow(Object obj)
+        /// <summary>
+        /// Every script of the objects is disabled before any is destroyed, so OnDisable still sees
+        /// the others alive, as when Unity unloads a scene.
+        /// </summary>
+        private static void DestroyNow(params Object[] objects)
         {
-            if (obj.destroyed)
-                return;
-            if (obj is GameObject go)
+            var components = new List<Component>();
+            foreach (var obj in objects.Where(o => !o.destroyed))
             {
-                foreach (var g in go.SelfAndDescendants().ToList())
-                    foreach (var c in g.components.ToList())
-                        DestroyComponent(c);
+                if (obj is GameObject go)
+                    components.AddRange(go.SelfAndDescendants().SelectMany(g => g.components));
+                else if (obj is Component component)
+                    components.Add(component);
+                else
+                    obj.destroyed = true;
+            }
+            foreach (var c in components.Where(c => c.onEnableCalled))
+            {
+                c.onEnableCalled = false;
+                Lifecycle.Send(c, "OnDisable");
+            }
+            foreach (var c in components.Where(c => c.awoken && !c.destroyed))
+                Lifecycle.Send(c, "OnDestroy");
+            foreach (var c in components)
+            {
+                c.destroyed = true;
+                c.gameObject.components.Remove(c);
+            }
+            foreach (var go in objects.OfType<GameObject>().Where(g => !g.destroyed))
+            {
                 foreach (var g in go.SelfAndDescendants().ToList())
                 {
                     g.destroyed = true;
@@ -194,27 +213,6 @@ namespace UnityEngine
                 }
                 go.transform.parent?.children.Remove(go.transform);
             }
-            else if (obj is Component component)
-            {
-                DestroyComponent(component);
-                component.gameObject.components.Remove(component);
-            }
-            else
-            {
-                obj.destroyed = true;
-            }
-        }
-
-        private static void DestroyComponent(Component c)
-        {
-            if (c.onEnableCalled)
-            {
-                c.onEnableCalled = false;
-                Lifecycle.Send(c, "OnDisable");
-            }
-            if (c.awoken)
-                Lifecycle.Send(c, "OnDestroy");
-            c.destroyed = true;
         }
     }
 
