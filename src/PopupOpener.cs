@@ -28,7 +28,6 @@ public class PopupOpener : MonoBehaviour
     }
 }
 
-
 /// <summary>
 /// A system-level pop-up that PopupOpener activates at zero scale.
 /// </summary>

@@ -45,7 +45,7 @@ namespace RGaitDevice
             http.Prefixes.Add($"http://127.0.0.1:{httpPort}/");
             http.Prefixes.Add($"http://localhost:{httpPort}/");
             ws = new WebSocketServer(IPAddress.Loopback, wsPort, false);
-            ws.AddWebSocketService("/", () => new ClientSession(this));
+            ws.AddWebSocketService<ClientSession>("/", session => session.Device = this);
         }
 
         public void Start()
@@ -281,16 +281,11 @@ namespace RGaitDevice
 
         private class ClientSession : WebSocketBehavior
         {
-            private readonly Device device;
-
-            public ClientSession(Device device)
-            {
-                this.device = device;
-            }
+            public Device Device;
 
             protected override void OnMessage(MessageEventArgs e)
             {
-                device.Receive(e.Data);
+                Device.Receive(e.Data);
             }
         }
     }
