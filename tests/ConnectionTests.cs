@@ -27,6 +27,8 @@ public class ConnectionTests : SceneTest
         Assert.True(RunUntil(() => device.MessagesReceived > 3));
         Assert.NotEqual(0, manager.clientMessage.GetSessionId());
         Assert.Equal(manager.clientMessage.GetSessionId(), SessionSeenByDevice());
+        // Nothing lifted: the deload rating of each frame goes back as 100 %.
+        Assert.Equal(100f, (float)JObject.Parse(device.LastClientMessage)["Lnk"]["Rt"][0]);
 
         // A frame loop that saw no status frame for over a second drops the link.
         Host.Frame(1.1f);
