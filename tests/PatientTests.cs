@@ -12,11 +12,11 @@ public class PatientTests : SceneTest
 
     private string[] PlayerFiles() => Directory.GetFiles(Players).Select(Path.GetFileName).OrderBy(f => f).ToArray();
 
-    private static GameObject Button<T>(string name, Transform parent, string keyCode) where T : CustomButton
+    private static T Button<T>(string name, Transform parent, string keyCode) where T : CustomButton
     {
         T button = Add<T>(name, parent);
         button.KeyCodeID = keyCode;
-        return button.gameObject;
+        return button;
     }
 
     /// <summary>
@@ -29,8 +29,8 @@ public class PatientTests : SceneTest
         prefab.AddComponent<PanelHandler>();
         Add<Text>("PlayerName", prefab.transform);
         Add<Text>("SessionAmount", prefab.transform);
-        tab.LoadPlayerButton = Button<TintedButton>("Load", prefab.transform, "LoadPlayer").GetComponent<CustomButton>();
-        tab.DeletePlayerButton = Button<AnimatedButton>("Delete", prefab.transform, "DeletePlayer").GetComponent<CustomButton>();
+        tab.LoadPlayerButton = Button<TintedButton>("Load", prefab.transform, "LoadPlayer");
+        tab.DeletePlayerButton = Button<AnimatedButton>("Delete", prefab.transform, "DeletePlayer");
         return prefab;
     }
 
@@ -41,8 +41,8 @@ public class PatientTests : SceneTest
         prefab.AddComponent<PanelHandler>();
         foreach (string text in new[] { "SessionDate", "SessionTime", "SessionDuration", "SessionAvgSpeed", "SessionWalkedDistance" })
             Add<Text>(text, prefab.transform);
-        tab.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "LoadSession").GetComponent<CustomButton>();
-        tab.DeleteSessionButton = Button<AnimatedButton>("Delete", prefab.transform, "DeleteSession").GetComponent<CustomButton>();
+        tab.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "LoadSession");
+        tab.DeleteSessionButton = Button<AnimatedButton>("Delete", prefab.transform, "DeleteSession");
         return prefab;
     }
 
@@ -52,7 +52,7 @@ public class PatientTests : SceneTest
         var bar = prefab.AddComponent<XChartBarAllSessions>();
         bar.CorrectAmount = Add<Text>("CorrectAmount", prefab.transform);
         bar.XValue = Add<Text>("XValue", prefab.transform);
-        bar.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "ChartBar").GetComponent<CustomButton>();
+        bar.LoadSessionButton = Button<TintedButton>("Load", prefab.transform, "ChartBar");
         return prefab;
     }
 

@@ -175,20 +175,23 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>
+    /// What Slider and the dropdowns share: a value whose change raises onValueChanged.
+    /// </summary>
+    public class ValueSelectable<T> : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
+        public class ValueChangedEvent : UnityEvent<T> { }
 
-        [SerializeField] private float m_Value;
+        [SerializeField] private T m_Value;
 
-        public SliderEvent onValueChanged = new SliderEvent();
+        public ValueChangedEvent onValueChanged = new ValueChangedEvent();
 
-        public float value
+        public T value
         {
             get => m_Value;
             set
             {
-                if (m_Value == value)
+                if (EqualityComparer<T>.Default.Equals(m_Value, value))
                     return;
                 m_Value = value;
                 onValueChanged.Invoke(value);
@@ -196,31 +199,16 @@ namespace UnityEngine.UI
         }
     }
 
+    public class Slider : ValueSelectable<float> { }
+
     public class Scrollbar : Selectable { }
 
     /// <summary>
-    /// What Dropdown and TMP_Dropdown share: their options, the chosen index and its event.
+    /// What Dropdown and TMP_Dropdown share: their options and the chosen index.
     /// </summary>
-    public class OptionList<TOption> : Selectable
+    public class OptionList<TOption> : ValueSelectable<int>
     {
-        public class DropdownEvent : UnityEvent<int> { }
-
-        [SerializeField] private int m_Value;
-
         public List<TOption> options = new List<TOption>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
-
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
     }
 
     [Serializable]
