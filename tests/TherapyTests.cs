@@ -184,6 +184,7 @@ public class TherapyTests : SceneTest
         error.SetUIElements(7, "Title", "Message", "Help");
         Assert.Equal("7", ((Text)Get(error, "CodeText")).text);
         Assert.True(error.CloseButton.interactable);
+        WaitForConnectAttempts();
         manager.ConnectionState = ConnectionState.Connected;
         Frames(1);
         Assert.False(error.CloseButton.interactable);
