@@ -9,6 +9,32 @@ public class CustomButton : Button
     public bool isPressed { get ; private set; } = false;
     public string KeyCodeID = "";
 
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        // Key codes from the device are only subscribed to during play, as in ConnectData.
+        if (Application.isPlaying)
+        {
+            ServerMessageHandler.Instance.OnKeyCodeMessageReceive += HandleServerMessage;
+        }
+    }
+
+    protected override void OnDisable()
+    {
+        if (Application.isPlaying)
+        {
+            ServerMessageHandler.Instance.OnKeyCodeMessageReceive -= HandleServerMessage;
+        }
+        base.OnDisable();
+    }
+
+    private void HandleServerMessage(string serverMsg)
+    {
+        if (KeyCodeID != "" && serverMsg == KeyCodeID && interactable)
+        {
+            onClick.Invoke();
+        }
+    }
 
     public override void OnPointerDown(PointerEventData eventData)
     {

@@ -17,6 +17,7 @@ public class GetTextFromDropDownOnChange : MonoBehaviour
         }
 
         ConnectData.OnDropDownMenuAttributeChange += ChangeTextToDropDownValue;
+        SaveLoadManager.Instance.OnPlayerLoad += OnPlayerLoad;
         ChangeTextToDropDownValue();
     }
 
@@ -26,14 +27,14 @@ public class GetTextFromDropDownOnChange : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows either the current player's translated comparison option or the dropdown's selected
+    /// Shows either the patient's translated comparison option or the dropdown's selected
     /// label, depending on IsCompareAllSessionOptions.
     /// </summary>
     private void ChangeTextToDropDownValue()
     {
         if (IsCompareAllSessionOptions)
         {
-            GetComponent<Text>().text = Manager.Instance.CurrentPlayer.compareAllSessionsOpt.GetTranslatedDescription();
+            GetComponent<Text>().text = Manager.Instance.TempPlayer.compareAllSessionsOpt.GetTranslatedDescription();
         }
         else
         {
@@ -54,6 +55,7 @@ public class GetTextFromDropDownOnChange : MonoBehaviour
         if (DropDown)
         {
             ConnectData.OnDropDownMenuAttributeChange -= ChangeTextToDropDownValue;
+            SaveLoadManager.Instance.OnPlayerLoad -= OnPlayerLoad;
         }
     }
 }

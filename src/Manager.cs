@@ -313,11 +313,28 @@ public class Manager : MonoBehaviour
         Debug.Log( "Disconnecting" );
     }
 
+    public void StartMovement()
+    {
+
+        clientMessage.SetDrv1On( true );
+        OnMovementActiveChanged?.Invoke( true );
+    }
+
     public void StopMovement()
     {
 
         clientMessage.SetDrv1On( false );
         OnMovementActiveChanged?.Invoke( false );
+    }
+
+    public void SetDrive1Speed( float speedSliderValue )
+    {
+        rgController.SetDrive1Speed( (int)speedSliderValue );
+    }
+
+    public void SetDrv1Mode( int moveMode )
+    {
+        rgController.SetDrv1Mode( (Drv1MoveMode)moveMode );
     }
 
     public void CalculateTempSessionDataAndUpdateLinkMessage()

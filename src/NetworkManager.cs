@@ -44,8 +44,7 @@ public class NetworkManager
                     if (WsManager.SetWebsocketCredentials(wsCredentials))
                     {
                         Manager.Instance.clientMessage.SetSessionId(WsManager.SessionID);
-                        // Connect returns true once ws.Connect returns without throwing. OnOpen
-                        // sets WebsocketConnected separately.
+                        // Connect returns whether the socket is open once ws.Connect returns.
                         if (await Task.FromResult(WsManager.Connect()))
                         {                    
                             Manager.Instance.ConnectionState = ConnectionState.Connected;

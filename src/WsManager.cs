@@ -61,7 +61,7 @@ public class WsManager
             };
             Debug.Log("Try to connect to websocket: ");
             ws.Connect();
-            return true;
+            return ws.ReadyState == WebSocketState.Open;
         }
         catch (WebSocketException ex)
         {

@@ -59,21 +59,40 @@ public class ChartTests : SceneTest
         return manager;
     }
 
+    private static (TMP_Dropdown, Text) OptionDropdownAndLabel()
+    {
+        GameObject labelObject = Inactive("OptionLabel");
+        var label = labelObject.AddComponent<GetTextFromDropDownOnChange>();
+        label.DropDown = Inactive("Option").AddComponent<TMP_Dropdown>();
+        label.IsCompareAllSessionOptions = true;
+        ConnectData option = label.DropDown.gameObject.AddComponent<ConnectData>();
+        option.PatientSettings.editable = option.PatientSettings.turnedOn = true;
+        option.PatientSettings.option = nameof(Player.compareAllSessionsOpt);
+        label.DropDown.gameObject.SetActive(true);
+        labelObject.SetActive(true);
+        return (label.DropDown, labelObject.GetComponent<Text>());
+    }
+
+    [Fact]
+    public void OptionLabelShowsEachChosenOptionAndTheLoadedPatientsWithoutCharts()
+    {
+        Manager manager = StartCore();
+        (TMP_Dropdown dropdown, Text label) = OptionDropdownAndLabel();
+
+        dropdown.value = (int)CompareAllSessionsOptions.AvgSpeedSteps;
+        Assert.Equal("AvgSpeedSteps", label.text);
+
+        dropdown.gameObject.SetActive(false);
+        SaveLoadManager.Instance.DiscardPlayerChanges();
+        Assert.Equal("Duration", label.text);
+    }
+
     [Fact]
     public void CompareAllSessionsChartsTheChosenValueAndRedrawsOnAnotherOption()
     {
         Manager manager = WithSessions();
         GameObject chart = Chart<PopulateCharts>(PatientTests.ChartBarPrefab(), c => c.TabType = PopulateCharts.tabType.CompareAllSessions);
-        GameObject dropdownObject = Inactive("Option");
-        var dropdown = dropdownObject.AddComponent<TMP_Dropdown>();
-        ConnectData option = dropdownObject.AddComponent<ConnectData>();
-        option.PatientSettings.editable = option.PatientSettings.turnedOn = true;
-        option.PatientSettings.option = nameof(Player.compareAllSessionsOpt);
-        GameObject labelObject = Inactive("OptionLabel");
-        labelObject.AddComponent<GetTextFromDropDownOnChange>().DropDown = dropdown;
-        labelObject.GetComponent<GetTextFromDropDownOnChange>().IsCompareAllSessionOptions = true;
-        dropdownObject.SetActive(true);
-        labelObject.SetActive(true);
+        (TMP_Dropdown dropdown, Text label) = OptionDropdownAndLabel();
 
         Assert.Equal(new[] { "30.11-14:45", "01.12-10:30", "03.12-08:05" }, Texts(chart, "Bars", "XValue"));
         Assert.Equal(new[] { "30:30", "01:30", "10:30" }, Texts(chart, "Bars", "CorrectAmount"));
@@ -88,7 +107,7 @@ public class ChartTests : SceneTest
         Frames(4);
 
         Assert.Equal(CompareAllSessionsOptions.DistanceWalkedM, manager.CurrentPlayer.compareAllSessionsOpt);
-        Assert.Equal("DistanceWalkedM", labelObject.GetComponent<Text>().text);
+        Assert.Equal("DistanceWalkedM", label.text);
         Assert.Equal(new[] { "3.0", "1.5", "0.5" }, Texts(chart, "Bars", "CorrectAmount"));
         Assert.Equal("3 m", Texts(chart, "Axis", "YValue")[0]);
 

@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using RGaitDevice;
 using UnityEngine;
 using UnityEngine.UI;
+using WebSocketSharp.Server;
 using Xunit;
 
 public class ConnectionTests : SceneTest
@@ -73,6 +74,50 @@ public class ConnectionTests : SceneTest
 
         connection.Disconnect();
         Assert.Equal(ConnectionState.Disconnected, connection.DeviceConnectionState);
+    }
+
+    [Fact]
+    public void UnreachableWebSocketPortEndsDisconnectedOnBothConnectPaths()
+    {
+        ((WebSocketServer)Get(device, "ws")).Stop();
+        Manager manager = StartCore(port);
+        var states = new System.Collections.Generic.List<ConnectionState>();
+        manager.OnConnectionStateChanged.AddListener(states.Add);
+        ConnectionManager connection = Add<ConnectionManager>("ConnectionManager");
+
+        connection.Connect();
+        Assert.True(RunUntil(() => connection.DeviceConnectionState != ConnectionState.Connecting));
+        Assert.Equal(ConnectionState.Disconnected, connection.DeviceConnectionState);
+        Assert.True(RunUntil(() => states.Count == 2));
+        RunUntil(() => false, 0.3);
+        Assert.Equal(new[] { ConnectionState.Connecting, ConnectionState.Disconnected }, states);
+    }
+
+    [Fact]
+    public void KeyCodeTypedOnTheDeviceClicksTheEnabledInteractableButtonWithThatID()
+    {
+        Manager manager = StartCore(port);
+        TintedButton start = Add<TintedButton>("Start");
+        start.KeyCodeID = "Start";
+        int clicks = 0;
+        start.onClick.AddListener(() => clicks++);
+        start.onClick.AddListener(manager.StartMovement);
+        TintedButton stop = Add<TintedButton>("Stop");
+        stop.KeyCodeID = "Stop";
+        stop.onClick.AddListener(manager.StopMovement);
+        stop.interactable = false;
+        Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected));
+        manager.TherapySessionReady();
+
+        device.TypeLine("Start");
+        Assert.True(RunUntil(() => manager.TherapySessionState == TherapySessionState.Ongoing));
+
+        start.gameObject.SetActive(false);
+        device.TypeLine("Stop");
+        device.TypeLine("Start");
+        RunUntil(() => false, 0.3);
+        Assert.True(manager.clientMessage.GetDrv1On());
+        Assert.Equal(1, clicks);
     }
 
     [Fact]

@@ -5,12 +5,6 @@ using Xunit;
 
 public class TherapyTests : SceneTest
 {
-    private static void Movement(Manager manager, bool on)
-    {
-        manager.clientMessage.SetDrv1On(on);
-        manager.OnMovementActiveChanged.Invoke(on);
-    }
-
     private static TherapySummaryScript Summary()
     {
         GameObject go = Inactive("TherapySummary");
@@ -30,8 +24,9 @@ public class TherapyTests : SceneTest
         manager.TherapySessionReady();
         manager.TimerState = TimerState.Running;
 
-        Movement(manager, true);
+        manager.StartMovement();
         Assert.Equal(TherapySessionState.Ongoing, manager.TherapySessionState);
+        Assert.True(manager.clientMessage.GetDrv1On());
         int[] cycles = { 100, 300, 10, 200, 5, 180 };
         for (int i = 0; i < cycles.Length; i++)
         {
@@ -42,7 +37,7 @@ public class TherapyTests : SceneTest
         // Each tick holds the running totals when its cycle ended.
         Assert.Equal(3, manager.TempSession.SessionTickDataList[1].NumberOfSteps);
 
-        Movement(manager, false);
+        manager.StopMovement();
         Assert.Equal(TherapySessionState.Paused, manager.TherapySessionState);
         Assert.Equal((int)TherapySessionState.Paused, manager.clientMessage.Lnk.Thst);
         Assert.Equal((int)GameTypes.Game1, manager.clientMessage.Lnk.Lvl);
@@ -53,7 +48,7 @@ public class TherapyTests : SceneTest
         Assert.Equal("2.3 m \n5 Steps", summary.Distance.text);
         Assert.Equal("67 %", summary.AvgWeightSupport.text);
 
-        Movement(manager, true);
+        manager.StartMovement();
         Assert.Equal(TherapySessionState.Ongoing, manager.TherapySessionState);
         manager.TimerState = TimerState.Finished;
         Assert.False(manager.clientMessage.GetDrv1On());
@@ -68,12 +63,12 @@ public class TherapyTests : SceneTest
         TherapySummaryScript summary = Summary();
         manager.TimerState = TimerState.Running;
 
-        Movement(manager, true);
+        manager.StartMovement();
         Assert.Equal(TherapySessionState.NoSession, manager.TherapySessionState);
 
         manager.TherapySessionReady();
-        Movement(manager, true);
-        Movement(manager, false);
+        manager.StartMovement();
+        manager.StopMovement();
         Assert.Equal(TherapySessionState.Paused, manager.TherapySessionState);
         Assert.True(summary.NoDataPanel.activeSelf);
     }
@@ -84,7 +79,7 @@ public class TherapyTests : SceneTest
         Manager manager = StartCore();
         manager.TherapySessionReady();
         manager.TimerState = TimerState.Running;
-        Movement(manager, true);
+        manager.StartMovement();
 
         Feed(manager, 10, drive1: true);
         Feed(manager, 20, drive1: false);
@@ -131,26 +126,25 @@ public class TherapyTests : SceneTest
     public void InteractiveSpeedIsSliderTimesScaledRatingWithinLimits()
     {
         Manager manager = StartCore();
-        RGaitController controller = manager.rgController;
 
-        controller.SetDrv1Mode(Drv1MoveMode.Interactive);
-        controller.SetDrive1Speed(50);
+        manager.SetDrv1Mode((int)Drv1MoveMode.Interactive);
+        manager.SetDrive1Speed(50f);
         Assert.Equal(20, manager.clientMessage.GetDrv1Speed());
         // A third of 75 kg lifted, the left foot bearing it all: scaled rating 5/6.
         Feed(manager, 10);
         Frames(1);
         Assert.Equal(41, manager.clientMessage.GetDrv1Speed());
-        controller.SetDrive1Speed(100);
+        manager.SetDrive1Speed(100f);
         Feed(manager, 20);
         Frames(1);
         Assert.Equal(80, manager.clientMessage.GetDrv1Speed());
-        controller.SetDrive1Speed(2);
+        manager.SetDrive1Speed(2f);
         Feed(manager, 30);
         Frames(1);
         Assert.Equal(3, manager.clientMessage.GetDrv1Speed());
 
-        controller.SetDrv1Mode(Drv1MoveMode.Manual);
-        controller.SetDrive1Speed(60);
+        manager.SetDrv1Mode((int)Drv1MoveMode.Manual);
+        manager.SetDrive1Speed(60f);
         Feed(manager, 40);
         Frames(1);
         Assert.Equal(60, manager.clientMessage.GetDrv1Speed());

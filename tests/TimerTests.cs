@@ -60,7 +60,7 @@ public class TimerTests : SceneTest
 
         manager.ConnectionState = ConnectionState.Connected;
         manager.TherapySessionReady();
-        manager.OnMovementActiveChanged.Invoke(true);
+        manager.StartMovement();
         Feed(manager, 0);
         Host.Frame(0.5f);
         Assert.Equal(TimerState.Running, dial.State);
@@ -70,8 +70,7 @@ public class TimerTests : SceneTest
         Assert.Equal(TimerState.Paused, dial.State);
         Assert.Equal(59.5, dial.GetRemainingTime().TotalSeconds, 3);
 
-        manager.clientMessage.SetDrv1On(true);
-        manager.OnMovementActiveChanged.Invoke(true);
+        manager.StartMovement();
         for (int i = 0; i < 70 && dial.State != TimerState.Finished; i++)
         {
             Feed(manager, 0);

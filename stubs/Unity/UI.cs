@@ -26,7 +26,9 @@ namespace UnityEngine.EventSystems
 
     public class UIBehaviour : MonoBehaviour
     {
+        protected virtual void OnEnable() { }
         protected virtual void Start() { }
+        protected virtual void OnDisable() { }
     }
 }
 
