@@ -40,10 +40,11 @@ public class AdvancedSettingsPopUp : PopUp
             SettingsCanvasGroup.blocksRaycasts = false;
         }
 
-        // Only fires the root toggle's event when the states differ, which keeps the two toggles
-        // from re-triggering each other endlessly.
+        // The root toggle takes the state and fires its event only when the states differ, which
+        // keeps the two toggles from re-triggering each other endlessly.
         if (RootEnableToggleSlider.state != arg0)
         {
+            RootEnableToggleSlider.state = arg0;
             RootEnableToggleSlider.OnToggle?.Invoke(arg0);
         }
     }

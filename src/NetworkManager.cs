@@ -90,10 +90,10 @@ public class NetworkManager
         }
         else
         {
-            // Whatever the prior state, this path forces Disconnected, so the warning logs the new
-            // state rather than the old one.
-            Manager.Instance.ConnectionState = ConnectionState.Disconnected;
+            // Whatever the prior state, this path forces Disconnected; the warning logs the state
+            // it found.
             Debug.LogWarning("Can not Disconnect. R-GAIT is not connected. State: " + Manager.Instance.ConnectionState);
+            Manager.Instance.ConnectionState = ConnectionState.Disconnected;
         }        
     }
     public string RequestSOMStatus()

@@ -94,9 +94,7 @@ public class OutputConsoleScript : MonoBehaviour
         {
             if (messageQueue.Count > 0)
             {
-                // Count shrinks while i grows, so one pass drains only about half the queue. The
-                // rest waits for later FixedUpdate calls.
-                for (int i = 0; i < messageQueue.Count; i++)
+                while (messageQueue.Count > 0)
                     Debug.Log(messageQueue.Dequeue());
             }
         }

@@ -448,7 +448,7 @@ public class PopulateCharts : MonoBehaviour
             XValue = "";
         }
 
-        if (!Single.IsNaN((float)value))
+        if (!Single.IsNaN(XPrefabParentObject.GetComponent<RectTransform>().rect.height / (float)maxValue * (float)value))
         {
             // Calculate pixels per ms, then multiply by ms - adds extra space to be not compare for example one 9k and one 1k but with 1 ms nothing
             barHeight = XPrefabParentObject.GetComponent<RectTransform>().rect.height / (float)maxValue * (float)value;

@@ -148,7 +148,8 @@ public class SaveLoadManager : MonoBehaviour
             debugLog = "";
             debugLogCount = 0;
             // WriteStringToFile function is called on a different thread
-            Task.Run(() => { WriteStringToFile(tempDebugLog, debugLogFilePath, debugLogFileName); });
+            string log = tempDebugLog, logFileName = debugLogFileName;
+            Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });
         }
         else if (debugLogFileName.Length > 0) debugLogFileName = "";
 
@@ -158,7 +159,8 @@ public class SaveLoadManager : MonoBehaviour
             messages = "";
             messagesCount = 0;
             // WriteStringToFile function is called on a different thread
-            Task.Run(() => { WriteStringToFile(tempMessages, messagesFilePath, messagesFileName); });
+            string log = tempMessages, logFileName = messagesFileName;
+            Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
         }
         else if (messagesFileName.Length > 0) messagesFileName = "";
     }
@@ -209,7 +211,8 @@ public class SaveLoadManager : MonoBehaviour
                 messages = "";
                 messagesCount = 0;
                 // WriteStringToFile function is called on a different thread
-                Task.Run(() => { WriteStringToFile(tempMessages, messagesFilePath, messagesFileName); });
+                string log = tempMessages, logFileName = messagesFileName;
+                Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
             }
             else if (messagesFileName.Length > 0) messagesFileName = "";
         }
@@ -238,7 +241,8 @@ public class SaveLoadManager : MonoBehaviour
             messages = "";
             messagesCount = 0;
             // WriteStringToFile function is called on a different thread
-            Task.Run(() => { WriteStringToFile(tempMessages, messagesFilePath, messagesFileName); });
+            string log = tempMessages, logFileName = messagesFileName;
+            Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
         }
     }
 
@@ -268,7 +272,8 @@ public class SaveLoadManager : MonoBehaviour
                 debugLog = "";
                 debugLogCount = 0;
                 // WriteStringToFile function is called on a different thread
-                Task.Run(() => { WriteStringToFile(tempDebugLog, debugLogFilePath, debugLogFileName); });
+                string log = tempDebugLog, logFileName = debugLogFileName;
+                Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });
             }
             else if (debugLogFileName.Length > 0) debugLogFileName = "";
         }
@@ -300,11 +305,13 @@ public class SaveLoadManager : MonoBehaviour
             debugLog = "";
             debugLogCount = 0;
             // WriteStringToFile function is called on a different thread
-            Task.Run(() => { WriteStringToFile(tempDebugLog, debugLogFilePath, debugLogFileName); });            
+            string log = tempDebugLog, logFileName = debugLogFileName;
+            Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });            
         }
     }
 
     // DEBUG LOG and MESSAGE LOG
+    private object fileWriteLock = new object();
     private void WriteStringToFile(string messages, string filePath, string fileName)
     {
         string fullFilePath = Path.Combine(filePath, fileName);
@@ -312,8 +319,12 @@ public class SaveLoadManager : MonoBehaviour
         try
         {
             // AppendAllText creates the file if it is missing and otherwise adds to its end, so
-            // repeated flushes build one file.
-            File.AppendAllText(fullFilePath, messages);
+            // repeated flushes build one file; one write at a time, so flushes do not overwrite
+            // each other.
+            lock (fileWriteLock)
+            {
+                File.AppendAllText(fullFilePath, messages);
+            }
             messages = "";
         }
         catch (Exception e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -9,6 +10,10 @@ public class SearchBarLogic : MonoBehaviour
 
     //The content GameObject, where all other Gameobjects the player can search for are stored 
     public GameObject contentGO;
+
+    // Rows this search has hidden; only these are shown again, so rows hidden elsewhere (a deleted
+    // patient or session, a surplus tab) stay hidden.
+    private List<GameObject> hiddenBySearch = new List<GameObject>();
 
     private void OnEnable()
     {
@@ -34,10 +39,10 @@ public class SearchBarLogic : MonoBehaviour
         {
             GameObject searchedGObject = contentGO.transform.GetChild(i).gameObject;
 
-            //if the value is empty, clear the search filter, so show all gameobject in the contentGO
+            //if the value is empty, clear the search filter, so show all gameobjects the search has hidden
             if (value == "")
             {
-                if (searchedGObject.activeSelf)
+                if (!hiddenBySearch.Remove(searchedGObject))
                 {
                     continue;
                 }
@@ -46,7 +51,7 @@ public class SearchBarLogic : MonoBehaviour
             //if the searched element contains the value, show it in the content group, if it does not contain the value, close it (why show something that is not searched)
             if (searchedGObject.name.Contains(value, StringComparison.OrdinalIgnoreCase))
             {
-                if (!searchedGObject.activeSelf)
+                if (hiddenBySearch.Remove(searchedGObject))
                 {
                     searchedGObject.SetActive(true);
                 }
@@ -55,6 +60,7 @@ public class SearchBarLogic : MonoBehaviour
             else if (searchedGObject.activeSelf)
             {
                 searchedGObject.SetActive(false);
+                hiddenBySearch.Add(searchedGObject);
             }
         }
     }

@@ -9,15 +9,27 @@ using UnityEngine.UI;
 /// </summary>
 public class ToggleSlider : MonoBehaviour, IPointerClickHandler
 {
-    public bool state;
+    [SerializeField] private bool _state;
     public UnityEvent<bool> OnToggle;
     public Color toggledColor;
     public Color normalColor;
 
+    /// <summary>
+    /// Setting the state shows it at once.
+    /// </summary>
+    public bool state
+    {
+        get => _state;
+        set
+        {
+            _state = value;
+            UpdateGraphics(value);
+        }
+    }
+
     public void OnPointerClick(PointerEventData eventData)
     {
         state = !state;
-        UpdateGraphics(state);
         OnToggle.Invoke(state);
     }
 

@@ -36,7 +36,7 @@ public static class UtilityScripts
     {
         // Receives a string of a resolution eg. "1776 x 1000" and return an array of string with
         // a width at index 0 and height at index 1 (excluding the " x " text)
-        return resolution.Split('x');
+        return resolution.Split(" x ");
     }
 
     public static string SplitCamelCase(this string str)

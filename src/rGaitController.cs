@@ -203,9 +203,9 @@ public class RGaitController
         int LeftPhase = FootplateData.GaitPhaseLeftFoot;
         int RightPhase = FootplateData.GaitPhaseRightFoot;
 
-        // The left foot wins when both are in range; the right range also includes phase 106. If
+        // Both feet are rated in phases 102 to 106; the left foot wins when both are in range. If
         // neither foot qualifies, the previous averaged FootRating is queued again.
-        if( LeftPhase >= 102 && LeftPhase <= 105 && !float.IsNaN( LeftFootRating ) )
+        if( LeftPhase >= 102 && LeftPhase <= 106 && !float.IsNaN( LeftFootRating ) )
         {
             FootRating = Mathf.Clamp01( LeftFootRating );
         }

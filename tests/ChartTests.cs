@@ -167,5 +167,10 @@ public class ChartTests : SceneTest
         RunUntil(() => false, 0.2);
         Assert.Equal(5, manager.TempSession.SessionTickDataList.Count);
         Assert.Equal(5, wide.GetComponentsInChildren<XChartBarOneSession>().Length);
+
+        // A measure that is 0 in every tick gives bars of height 0.
+        manager.TempPlayer.SessionDetailsOpt = SessionDetailOptions.NumberOfSteps;
+        wide.GetComponent<PopulateCharts>().UpdateValues();
+        Assert.True(RunUntil(() => wide.GetComponentsInChildren<XChartBarOneSession>().Count(b => b.GetComponent<RectTransform>().sizeDelta.y == 0) == 5));
     }
 }

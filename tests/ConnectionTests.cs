@@ -56,6 +56,14 @@ public class ConnectionTests : SceneTest
         RunUntil(() => false, 1, 0.5f);
         Assert.Equal(0, manager.ReconnectionTries);
         Assert.Equal(ConnectionState.Disconnected, manager.ConnectionState);
+
+        // Disconnecting when not connected warns with the state it found and ends Disconnected.
+        string warning = null;
+        Application.logMessageReceived += (message, stackTrace, type) => warning = message;
+        manager.ConnectionState = ConnectionState.Connecting;
+        manager.networkManager.Disconnect();
+        Assert.EndsWith("State: Connecting", warning);
+        Assert.Equal(ConnectionState.Disconnected, manager.ConnectionState);
     }
 
     [Fact]

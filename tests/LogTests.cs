@@ -31,9 +31,10 @@ public class LogTests : SceneTest
         Text text = go.GetComponent<Text>();
 
         Debug.Log("first line");
-        OutputConsoleScript.QueueMessage("from a thread");
+        foreach (string message in new[] { "a", "b", "c" })
+            OutputConsoleScript.QueueMessage(message);
         Frames(1);
-        Assert.Equal("first line\nfrom a thread\n", text.text);
+        Assert.Equal("first line\na\nb\nc\n", text.text);
 
         Debug.Log(new string('x', 301));
         Debug.Log("newest");
@@ -57,6 +58,18 @@ public class LogTests : SceneTest
         Assert.True(RunUntil(() => File.ReadAllText(file).Contains("line 129")));
         Assert.DoesNotContain("not logged", File.ReadAllText(file));
         Assert.Contains("Warning: line 0; StackTrace:", File.ReadAllText(file));
+
+        // Rounds switched on and off in a row each write their own lines.
+        for (int round = 0; round < 5; round++)
+        {
+            manager.ApplicationSettings.LogDebugMessages = true;
+            for (int i = 0; i < 3; i++)
+                Debug.Log($"round {round}.{i}");
+            manager.ApplicationSettings.LogDebugMessages = false;
+            Debug.Log("off");
+            Debug.Log("off");
+        }
+        Assert.True(RunUntil(() => Directory.GetFiles(folder).SelectMany(File.ReadAllLines).Count(l => l.Contains(": round ")) == 15, 3));
     }
 
     [Fact]

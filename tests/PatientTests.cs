@@ -196,7 +196,7 @@ public class PatientTests : SceneTest
     }
 
     [Fact]
-    public void SearchHidesTheTabsWhoseNamesDoNotMatch()
+    public void SearchHidesTheTabsWhoseNamesDoNotMatchAndNeverShowsADeletedOne()
     {
         Manager manager = StartCore();
         Frames(2);
@@ -214,6 +214,13 @@ public class PatientTests : SceneTest
         Assert.Equal(new[] { "Anna" }, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Select(t => t.name));
         field.text = "";
         Assert.Equal(3, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Length);
+
+        list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Single(t => t.name == "Bernd").DeletePlayer();
+        Frames(2);
+        field.text = "bern";
+        Assert.Empty(list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>());
+        field.text = "";
+        Assert.Equal(new[] { "<No Patient>", "Anna" }, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Select(t => t.name));
     }
 
     [Fact]

@@ -50,7 +50,7 @@ public class RatingTests
     public void FootRatingIsTheAverageOfTheLastTwentyFramesOfTheFootInStance()
     {
         var controller = new RGaitController { FootRatingQueueSize = 2 };
-        controller.FootplateData.GaitPhaseLeftFoot = 103;
+        controller.FootplateData.GaitPhaseLeftFoot = 106;
         controller.RatingSystem.LeftFootRating.stanceWeightRating.RTValue = 0.2f;
         controller.RatingSystem.DeLoadRating.MovAvgValue = 0.6f;
         controller.expectedPatientParticipation = 0.5f;

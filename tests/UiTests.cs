@@ -70,18 +70,21 @@ public class UiTests : SceneTest
         GameObject go = Inactive("AdvancedSettings");
         var advanced = Wire(go.AddComponent<AdvancedSettingsPopUp>());
         advanced.EnableToggleSlider.gameObject.AddComponent<Image>();
-        bool? root = null;
-        advanced.RootEnableToggleSlider.OnToggle.AddListener(on => root = on);
+        advanced.RootEnableToggleSlider.gameObject.AddComponent<Image>();
+        var root = new System.Collections.Generic.List<bool>();
+        advanced.RootEnableToggleSlider.OnToggle.AddListener(root.Add);
         go.SetActive(true);
         Frames(1);
         Assert.Equal((0.5f, false), (advanced.SettingsCanvasGroup.alpha, advanced.SettingsCanvasGroup.interactable));
-        Assert.Null(root);
+        Assert.Empty(root);
 
         advanced.EnableToggleSlider.OnPointerClick(Pointer);
 
         Assert.True(advanced.EnableToggleSlider.state);
         Assert.Equal((1f, true), (advanced.SettingsCanvasGroup.alpha, advanced.SettingsCanvasGroup.blocksRaycasts));
-        Assert.True(root);
+        advanced.EnableToggleSlider.OnPointerClick(Pointer);
+        Assert.Equal(new[] { true, false }, root);
+        Assert.False(advanced.RootEnableToggleSlider.state);
     }
 
     [Fact]
@@ -126,7 +129,10 @@ public class UiTests : SceneTest
             gameTypes.Toggles.Add(Add<Toggle>("Game" + i, gameTypes.transform));
         var weightSupport = new[] { Add<ToggleSlider>("WeightSupport0", go.transform), Add<ToggleSlider>("WeightSupport1", go.transform) };
         foreach (var toggle in new[] { (ToggleSlider)Get(screen, "showGaitSymmetryToggle"), (ToggleSlider)Get(screen, "showFeetLoadToggle"), weightSupport[0], weightSupport[1] })
+        {
             toggle.gameObject.AddComponent<Image>();
+            toggle.toggledColor = Color.white;
+        }
         Set(screen, "showWeightSupportToggles", weightSupport);
         GameObject blockObject = Inactive("GameOptions");
         var gaming = Wire(blockObject.AddComponent<ShowHideGamingOptions>());
@@ -153,6 +159,7 @@ public class UiTests : SceneTest
 
         weightSupport[1].OnPointerClick(Pointer);
         Assert.False(weightSupport[0].state);
+        Assert.Equal(weightSupport[0].normalColor, weightSupport[0].GetComponent<Image>().color);
         screen.SaveTherapySessionSettings();
         Assert.Equal(new[] { 1, 0, 0 }, manager.clientMessage.Lnk.Gts);
         Assert.Equal(2, manager.clientMessage.Lnk.Lvl);

@@ -20,7 +20,7 @@ public class UtilityTests : SceneTest
         Assert.Equal(50f, 5f.Remap(0, 10, 0, 100));
         Assert.Equal(100f, 15f.Remap(0, 10, 0, 100));
         Assert.Equal("1776 x 1000", UtilityScripts.ResolutionToString(1776, 1000));
-        Assert.Equal(new[] { "1776 ", " 1000" }, UtilityScripts.ResolutionFromString("1776 x 1000"));
+        Assert.Equal(new[] { "1776", "1000" }, UtilityScripts.ResolutionFromString("1776 x 1000"));
         Assert.Equal(("HTML Text", "step Count"), ("HTMLText".SplitCamelCase(), "stepCount".SplitCamelCase()));
         Assert.Equal(TimeSpan.FromMinutes(90), UtilityScripts.ParseTimeSpan("01:30:00"));
         Assert.Equal(TimeSpan.Zero, UtilityScripts.ParseTimeSpan("later"));
