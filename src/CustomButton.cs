@@ -8,6 +8,15 @@ public class CustomButton : Button
 
     public bool isPressed { get ; private set; } = false;
     public string KeyCodeID = "";
+    public ScrollRect ScrollRect { get; private set; }
+
+    /// <summary>
+    /// Keeps the scroll view above the button.
+    /// </summary>
+    public void FindCorrectScrollRect()
+    {
+        ScrollRect = GetComponentInParent<ScrollRect>();
+    }
 
     protected override void OnEnable()
     {

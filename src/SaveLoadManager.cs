@@ -148,8 +148,7 @@ public class SaveLoadManager : MonoBehaviour
             debugLog = "";
             debugLogCount = 0;
             // WriteStringToFile function is called on a different thread
-            string log = tempDebugLog, logFileName = debugLogFileName;
-            Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });
+            WriteStringToFileOnOtherThread(tempDebugLog, debugLogFilePath, debugLogFileName);
         }
         else if (debugLogFileName.Length > 0) debugLogFileName = "";
 
@@ -159,8 +158,7 @@ public class SaveLoadManager : MonoBehaviour
             messages = "";
             messagesCount = 0;
             // WriteStringToFile function is called on a different thread
-            string log = tempMessages, logFileName = messagesFileName;
-            Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
+            WriteStringToFileOnOtherThread(tempMessages, messagesFilePath, messagesFileName);
         }
         else if (messagesFileName.Length > 0) messagesFileName = "";
     }
@@ -211,8 +209,7 @@ public class SaveLoadManager : MonoBehaviour
                 messages = "";
                 messagesCount = 0;
                 // WriteStringToFile function is called on a different thread
-                string log = tempMessages, logFileName = messagesFileName;
-                Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
+                WriteStringToFileOnOtherThread(tempMessages, messagesFilePath, messagesFileName);
             }
             else if (messagesFileName.Length > 0) messagesFileName = "";
         }
@@ -241,8 +238,7 @@ public class SaveLoadManager : MonoBehaviour
             messages = "";
             messagesCount = 0;
             // WriteStringToFile function is called on a different thread
-            string log = tempMessages, logFileName = messagesFileName;
-            Task.Run(() => { WriteStringToFile(log, messagesFilePath, logFileName); });
+            WriteStringToFileOnOtherThread(tempMessages, messagesFilePath, messagesFileName);
         }
     }
 
@@ -272,8 +268,7 @@ public class SaveLoadManager : MonoBehaviour
                 debugLog = "";
                 debugLogCount = 0;
                 // WriteStringToFile function is called on a different thread
-                string log = tempDebugLog, logFileName = debugLogFileName;
-                Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });
+                WriteStringToFileOnOtherThread(tempDebugLog, debugLogFilePath, debugLogFileName);
             }
             else if (debugLogFileName.Length > 0) debugLogFileName = "";
         }
@@ -305,13 +300,21 @@ public class SaveLoadManager : MonoBehaviour
             debugLog = "";
             debugLogCount = 0;
             // WriteStringToFile function is called on a different thread
-            string log = tempDebugLog, logFileName = debugLogFileName;
-            Task.Run(() => { WriteStringToFile(log, debugLogFilePath, logFileName); });            
+            WriteStringToFileOnOtherThread(tempDebugLog, debugLogFilePath, debugLogFileName);            
         }
     }
 
     // DEBUG LOG and MESSAGE LOG
     private object fileWriteLock = new object();
+
+    /// <summary>
+    /// The text and file name are taken when the flush is asked for, not when the task runs.
+    /// </summary>
+    private void WriteStringToFileOnOtherThread(string messages, string filePath, string fileName)
+    {
+        Task.Run(() => { WriteStringToFile(messages, filePath, fileName); });
+    }
+
     private void WriteStringToFile(string messages, string filePath, string fileName)
     {
         string fullFilePath = Path.Combine(filePath, fileName);
