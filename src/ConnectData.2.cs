@@ -16,7 +16,10 @@ public partial class ConnectData : MonoBehaviour
         if(!Read)
             return;
 
-        (dynamic Data, dynamic Key) = GetSettingsAndVariable(true);
+        var settingsAndVariable = GetSettingsAndVariable(true);
+        if (settingsAndVariable == null)
+            return;
+        (dynamic Data, dynamic Key) = settingsAndVariable;
         // Read is on the data object's field named by the option on Key.
         var VariableAccess = Data.type.GetType().GetField(Data.option).GetValue(Key);
 
@@ -39,11 +42,11 @@ public partial class ConnectData : MonoBehaviour
         }
         else
         {
-            // A non-enum setting yields one entry, its current value.
+            // A non-enum setting yields one entry, its current value as text.
             if(UIElement is Dropdown)
-                UIElement.options.Add(new UnityEngine.UI.Dropdown.OptionData(VariableAccess));
+                UIElement.options.Add(new UnityEngine.UI.Dropdown.OptionData(VariableAccess.ToString()));
             else if(UIElement is TMPro.TMP_Dropdown)
-                UIElement.options.Add(new TMPro.TMP_Dropdown.OptionData(VariableAccess));
+                UIElement.options.Add(new TMPro.TMP_Dropdown.OptionData(VariableAccess.ToString()));
         }
     }
 }

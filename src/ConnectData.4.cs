@@ -27,13 +27,12 @@ public partial class ConnectData : MonoBehaviour
         else if (UIElement is Dropdown)
         {
             dynamic currentValue = settings.type.GetType().GetField(settings.option).GetValue(variable);
-            // Enum fields take the selected index, not the caption. Enum.Parse on a numeric string
-            // gives the member with that underlying value, so index 2 maps to the member equal to
-            // 2 even when the enum is not numbered in menu order.
+            // Enum fields take the selected index, not the caption: the member at that place in
+            // the menu, which lists the members in Enum.GetValues order.
             if (currentValue.GetType().IsEnum)
             {
                 Type enumType = settings.type.GetType().GetField(settings.option).GetValue(variable).GetType();
-                settings.type.GetType().GetField(settings.option).SetValue(variable, Convert.ChangeType(Enum.Parse(enumType, UIElement.value.ToString()), settings.type.GetType().GetField(settings.option).GetValue(variable).GetType()));
+                settings.type.GetType().GetField(settings.option).SetValue(variable, Convert.ChangeType(Enum.GetValues(enumType).GetValue(UIElement.value), settings.type.GetType().GetField(settings.option).GetValue(variable).GetType()));
             }
             else
             {
@@ -50,7 +49,7 @@ public partial class ConnectData : MonoBehaviour
             if (currentValue.GetType().IsEnum)
             {
                 Type enumType = settings.type.GetType().GetField(settings.option).GetValue(variable).GetType();
-                settings.type.GetType().GetField(settings.option).SetValue(variable, Convert.ChangeType(Enum.Parse(enumType, UIElement.value.ToString()), settings.type.GetType().GetField(settings.option).GetValue(variable).GetType()));
+                settings.type.GetType().GetField(settings.option).SetValue(variable, Convert.ChangeType(Enum.GetValues(enumType).GetValue(UIElement.value), settings.type.GetType().GetField(settings.option).GetValue(variable).GetType()));
             }
             else
             {

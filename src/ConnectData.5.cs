@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
+using UnityEngine.Localization.Settings;
 
 public partial class ConnectData : MonoBehaviour {
 
@@ -41,11 +42,11 @@ public partial class ConnectData : MonoBehaviour {
             
             dynamic elementType = value.GetType();
 
-            // Enum values become the dropdown index; any other type falls back to the first
-            // option.
+            // Enum values become the dropdown index, their place in Enum.GetValues order; any other
+            // type falls back to the first option.
             if (elementType.IsEnum) {
 
-                this.UIElement.value = (int)value;
+                this.UIElement.value = System.Array.IndexOf(System.Enum.GetValues(elementType), value);
 
             } else {
                 this.UIElement.value = 0;
@@ -118,6 +119,7 @@ public partial class ConnectData : MonoBehaviour {
             SaveLoadManager.Instance.OnDataSave -= ProcessInputs;
             ServerMessageHandler.Instance.OnKeyCodeMessageReceive -= HandleServerMessage;
             ServerMessageHandler.Instance.OnGameControllerUpdateMainThread -= OnGameControllerUpdate;
+            LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
         }
     }
 }

@@ -58,10 +58,10 @@ public partial class ConnectData : MonoBehaviour
     }
     void HandleServerMessage(string serverMsg)
     {
-        if (KeyCodeID != "" && serverMsg.Contains(KeyCodeID))
+        if (KeyCodeID != "" && serverMsg.StartsWith(KeyCodeID + ":"))
         {
-            // Any message containing KeyCodeID is accepted. Only the "KeyCodeID:" prefix is
-            // stripped, so "Speed:2" yields "2".
+            // Only a message starting with "KeyCodeID:" is accepted, and that prefix is stripped,
+            // so "Speed:2" yields "2".
             var message = serverMsg.Replace(KeyCodeID + ":", "");
             var settingsVarTupel = GetSettingsAndVariable(false);
             var settingsObj = settingsVarTupel.Item1;
@@ -85,9 +85,14 @@ public partial class ConnectData : MonoBehaviour
             }
             else
             {
-                // A message that does not parse as the field's type throws here, because this
-                // conversion is not wrapped in try/catch.
-                convertedMessage = Convert.ChangeType(message, variableType);
+                // A message that does not parse as the field's type is logged and dropped.
+                try {
+                    convertedMessage = Convert.ChangeType(message, variableType);
+                }
+                catch(Exception) {
+                    Debug.LogWarning(message + " could not be converted to " + variableType);
+                    return;
+                }
             }
             if (Read)
             {
@@ -103,6 +108,14 @@ public partial class ConnectData : MonoBehaviour
     }
     void InitializeProperUIElement()
     {
+        // The control keeps the listener of the first call; later calls (enable, locale change)
+        // only refill the dropdown menu.
+        if (UIElement != null)
+        {
+            if (UIElement is Dropdown || UIElement is TMPro.TMP_Dropdown)
+                PopulateDropdownMenu();
+            return;
+        }
         // The first matching component wins, so a Text on the same object hides any input control.
         if (GetComponent<Text>() != null)
         {

@@ -227,8 +227,9 @@ public class GlobalSettingsUI : MonoBehaviour
         "SOM Status: " + somStatusFullOutput;
         }
       
-        //Only take first line and get rid of second
-        string somStatus = somStatusFullOutput.Split('\r')[0];
+        //Only take first line and get rid of second; a failed request leaves nothing to parse, and
+        // the parse error below ends the request so that the next update asks again
+        string somStatus = somStatusFullOutput?.Split('\r')[0];
 
         yield return null;
         try
@@ -298,7 +299,7 @@ public class GlobalSettingsUI : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        Manager.Instance.rgController.OnControllerUpdated.RemoveListener(ControllerUpdatedHandler);
+        ServerMessageHandler.Instance.OnGameControllerUpdateMainThread -= ControllerUpdatedHandler;
         Manager.Instance.OnConnectionStateChanged.RemoveListener(ConnectionStateChangedHandler);
         SaveLoadManager.Instance.OnAppSettingsLoad -= OnApplicationSettingsLoadedBySaveManager;
     }

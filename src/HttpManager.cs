@@ -37,13 +37,13 @@ public class HttpManager
 
 
     /// <summary>
-    /// Get runs synchronously, so Task.FromResult gives no asynchrony and the request blocks the
-    /// caller until it completes or times out.
+    /// Get runs synchronously, so it runs on a worker task and the caller is not blocked until it
+    /// completes or times out.
     /// </summary>
     public async Task<WebSocketCredentials> GetWSCredentialsFromPerpedes()
     {
         NetworkSettings settings = Manager.Instance.NetworkSettings;
-        ServerMessage = await Task.FromResult(Get(settings.Parameter, settings.HttpTimeout));
+        ServerMessage = await Task.Run(() => Get(settings.Parameter, settings.HttpTimeout));
         if (ServerMessage != null)
         {
             try
@@ -99,9 +99,10 @@ public class HttpManager
         catch (WebException ex)
         {
             Debug.LogException(ex);
-            // A WebException returns its status name, such as "Timeout", rather than null. Callers
-            // then get a non-null string that is not JSON.
-            return ex.Status.ToString();
+            // A failed request answers null, as the other failures do; an error status's response
+            // is closed.
+            ex.Response?.Close();
+            return null;
         }
         catch (Exception ex)
         {

@@ -11,9 +11,9 @@ using Xunit;
 
 public class BindingTests : SceneTest
 {
-    private enum Group { Patient, Network, Application }
+    internal enum Group { Patient, Network, Application }
 
-    private static T Bound<T>(Group group, string option, bool write = true, Transform parent = null, string keyCode = "") where T : Component
+    internal static T Bound<T>(Group group, string option, bool write = true, Transform parent = null, string keyCode = "") where T : Component
     {
         GameObject go = Inactive(option, parent);
         T control = go.AddComponent<T>();
@@ -52,6 +52,7 @@ public class BindingTests : SceneTest
         Toggle fps = Bound<Toggle>(Group.Application, nameof(ApplicationSettings.ShowFPS));
         Dropdown side = Bound<Dropdown>(Group.Patient, nameof(Player.affectedSide));
         TMP_Dropdown display = Bound<TMP_Dropdown>(Group.Application, nameof(ApplicationSettings.WeightSupportDisplay));
+        Dropdown portMenu = Bound<Dropdown>(Group.Network, nameof(NetworkSettings.HttpPort));
 
         Assert.Equal("127.0.0.1", url.text);
         Assert.Equal("0", weight.text);
@@ -61,6 +62,8 @@ public class BindingTests : SceneTest
         Assert.Equal(new[] { "Left", "Right", "Both" }, side.options.Select(o => o.text));
         Assert.Equal((int)AffectedSide.Both, side.value);
         Assert.Equal(new[] { "Kilogram", "Percent" }, display.options.Select(o => o.text));
+        // A setting that is no enum is listed as its value.
+        Assert.Equal("1", portMenu.options.Single().text);
 
         weight.text = "72";
         port.text = "8081";

@@ -102,6 +102,20 @@ public class ConnectionTests : SceneTest
     }
 
     [Fact]
+    public void CredentialsRequestDoesNotBlockItsCaller()
+    {
+        var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        silent.Start();
+        StartCore(((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+
+        System.Threading.Tasks.Task<WebSocketCredentials> credentials = new HttpManager().GetWSCredentialsFromPerpedes();
+
+        Assert.False(credentials.IsCompleted);
+        Assert.Null(credentials.Result);
+        silent.Stop();
+    }
+
+    [Fact]
     public void KeyCodeTypedOnTheDeviceClicksTheEnabledInteractableButtonWithThatID()
     {
         Manager manager = StartCore(port);
@@ -132,18 +146,16 @@ public class ConnectionTests : SceneTest
     public void KeyCodeTypedOnTheDeviceChangesTheBoundControl()
     {
         Manager manager = StartCore(port);
-        GameObject go = Inactive("SpeedSlider");
-        Slider slider = go.AddComponent<Slider>();
-        ConnectData data = go.AddComponent<ConnectData>();
-        data.PatientSettings.editable = data.PatientSettings.turnedOn = true;
-        data.PatientSettings.option = nameof(Player.drv1Speed);
-        data.KeyCodeID = "Speed";
-        go.SetActive(true);
+        Slider slider = BindingTests.Bound<Slider>(BindingTests.Group.Patient, nameof(Player.drv1Speed), keyCode: "Speed");
+        InputField name = BindingTests.Bound<InputField>(BindingTests.Group.Patient, nameof(Player.name), keyCode: "Name");
         Assert.True(RunUntil(() => manager.ConnectionState == ConnectionState.Connected));
 
+        // A key that only contains the control's key is not the control's.
+        device.TypeLine("LastName:Smith");
         device.TypeLine("Speed:35");
 
         Assert.True(RunUntil(() => slider.value == 35));
         Assert.Equal(35, manager.TempPlayer.drv1Speed);
+        Assert.Equal("<No Patient>", name.text);
     }
 }

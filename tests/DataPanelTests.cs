@@ -57,4 +57,19 @@ public class DataPanelTests : SceneTest
         Assert.True(group.Toggles[0].isOn);
         Assert.Equal(0, group.Value);
     }
+
+    [Fact]
+    public void FailedStatusRequestIsAskedAgainOnTheNextUpdate()
+    {
+        Manager manager = StartCore(FreePort(), url: "localhost");
+        GlobalSettingsUI ui = Build();
+        Frames(2);
+        Feed(manager, 0);
+        Frames(2);
+        Assert.Equal("", ui.SomStatusFullOutputText.text);
+
+        manager.NetworkSettings.HttpPort = StartDevice().HttpPort;
+        Feed(manager, 1);
+        Assert.True(RunUntil(() => ui.Revision.text == "Revision: R-GAIT device stand-in"));
+    }
 }
