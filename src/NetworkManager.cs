@@ -39,6 +39,12 @@ public class NetworkManager
                 Manager.Instance.ConnectionState = ConnectionState.Connecting;
                 Debug.Log("Sending Http request to get Websocket credentials: ");
                 wsCredentials =  await HttpManager.GetWSCredentialsFromPerpedes();
+                // A disconnect while the credentials were awaited ends this attempt.
+                if (Manager.Instance.ConnectionState != ConnectionState.Connecting)
+                {
+                    Debug.LogWarning("Disconnected while connecting, connection aborted");
+                    return;
+                }
                 if (wsCredentials != null)
                 {
                     if (WsManager.SetWebsocketCredentials(wsCredentials))

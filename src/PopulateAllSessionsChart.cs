@@ -170,11 +170,12 @@ public class PopulateAllSessionsChart : MonoBehaviour
         {
             // Index i past the existing children throws in UpdateExistingGOs; the catch then
             // instantiates one new child and retries, so the pool grows only as far as needed.
+            // Other errors are not retried.
             try
             {
                 UpdateExistingGOs(i, ref allParentsChildArray, chartAxis);
             }
-            catch (Exception)
+            catch (ArgumentOutOfRangeException) when (i >= allParentsChildArray.Count)
             {
                 // Beware: type of allParentsChildArray must be passed as ref, 
                 // NOT the whole allXParentsChildArray, since we would pass just a copy of
@@ -307,6 +308,7 @@ public class PopulateAllSessionsChart : MonoBehaviour
         SaveLoadManager.Instance.OnPlayerSave -= UpdateValues;
         SaveLoadManager.Instance.OnDataLoad -= CreateChartsAfterLoad;
         ConnectData.OnDropDownMenuAttributeChange -= UpdateValues;
-
+        // A redraw cut short by the disable has stopped, so the next enable draws again.
+        updateValuesRunning = false;
     }
 }

@@ -190,7 +190,8 @@ public class PopulateCharts : MonoBehaviour
             YArraySize = amountOfYDescriptions;
 
             // this variable has nothing to do with actual datasets and is just here because after a user creates a session, the currentSession is set and that triggers updateValues which then goes over this code again. Better solution could be to wait until all data has been send and when so trigger a callback
-            if (Manager.Instance.CurrentSession.sessionTime != new DateTime() && sessionData.Count == 0)
+            // Data of another session (one saved since) has another bar count and is taken anew.
+            if (Manager.Instance.CurrentSession.sessionTime != new DateTime() && sessionData.Count != XArraySize)
             {
                 if (!oneXBarEveryTick)
                 {
@@ -256,13 +257,13 @@ public class PopulateCharts : MonoBehaviour
         {
             // An index past the end of the list throws, and the catch then instantiates one more
             // prefab and retries the same index. This way the list grows only as far as arraySize
-            // needs. Any other exception from UpdateExistingGOs also lands here and adds a prefab.
+            // needs. Other exceptions from UpdateExistingGOs are not retried.
             try
             {
                 // Try to populate each prefab with values, catch if there aren't enough prefabs in the array (Create prefab accordingly)
                 UpdateExistingGOs(i, ref allParentsChildArray, chartAxis);
             }
-            catch (Exception)
+            catch (ArgumentOutOfRangeException) when (i >= allParentsChildArray.Count)
             {
                 // Populate tabs must create new Objects, since not all are already instantiated in the Object
                 allParentsChildArray.Add(UtilityScripts.InstantiateAndParentNewGO(PrefabParentObject, PrefabToPopulate));
@@ -431,15 +432,16 @@ public class PopulateCharts : MonoBehaviour
 
         TimeSpan middleTimeOfBars = new TimeSpan(((sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord) + (sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord)).Ticks / 2);
 
-        TimeSpan temp = new TimeSpan((sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord).Ticks);
+        TimeSpan temp = new TimeSpan((sessionData[i].TimeOfRecord - sessionData[Math.Max(i - 1, 0)].TimeOfRecord).Ticks);
         float tickDifferenceInMilliseconds = (float)temp.TotalMilliseconds;
 
 
         temp = new TimeSpan((sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord).Ticks);
         float XValueTimePassedInMilliseconds = (float)temp.TotalMilliseconds;
 
-        // Check if tick in milliseconds has passed one Minute
-        if(((Int32)(XValueTimePassedInMilliseconds * 100) % 10000) <= tickDifferenceInMilliseconds)
+        // Check if tick in milliseconds has passed one Minute since the bar before; the first bar
+        // starts the count
+        if(i == 0 || ((Int32)XValueTimePassedInMilliseconds % 60000) < tickDifferenceInMilliseconds)
         {
             XValue = ((int)middleTimeOfBars.TotalMinutes).ToString("00") + ":" + middleTimeOfBars.Seconds.ToString("00"); ;
         }
@@ -502,6 +504,8 @@ public class PopulateCharts : MonoBehaviour
         SaveLoadManager.Instance.OnPlayerSave -= UpdateValues;
         SaveLoadManager.Instance.OnDataLoad -= CreateChartsAfterLoad;
         ConnectData.OnDropDownMenuAttributeChange -= UpdateValues;
+        // A redraw cut short by the disable has stopped, so the next enable draws again.
+        updateValuesRunning = false;
     }
 
 }

@@ -80,14 +80,14 @@ public class PopulatePlayersOrSessions : MonoBehaviour
         //if there are more save files from player or sessions then tabs exists, an instantiation is made for a new Tab object
         for (int i = 0; i < arraySize; i++)
         {
-            // Indexing past the current children throws, and that exception is what triggers a new
-            // tab being instantiated, so the retry assumes one new child always covers index i.
+            // Indexing past the current children throws, and only that exception triggers a new
+            // tab being instantiated; any other error is not masked by a retry.
             try
             {
                 //try updating the existing tab at this index
                 UpdateExistingGOs(i);
             }
-            catch (Exception)
+            catch (ArgumentOutOfRangeException) when (i >= allParentChildsArray.Count)
             {
                 //if theres an exception thrown, one new object needs to be created and parented
                 allParentChildsArray.Add(UtilityScripts.InstantiateAndParentNewGO(ScrollViewContentGO, PrefabToPopulate));
@@ -100,9 +100,8 @@ public class PopulatePlayersOrSessions : MonoBehaviour
         //these instantiated tabs need to be deactivated
         if (transfromChildCount > arraySize)
         {
-            // Deactivates children by index from 0, while the list trims from its end; with 5
-            // children and 3 entries this deactivates children 0 and 1 and drops list items 3 and
-            // 4.
+            // The index counts back from the last child, so with 5 children and 3 entries this
+            // deactivates children 4 and 3 and drops list items 4 and 3.
             for (int i = 0; i < transfromChildCount - arraySize; i++)
             {
                 //deactivated the GO tab
@@ -132,11 +131,13 @@ public class PopulatePlayersOrSessions : MonoBehaviour
             // save file extension.
             Manager.Instance.AllPlayers = Manager.Instance.AllPlayers.OrderBy(o => o.Substring(o.LastIndexOf('_') + 1)).ToList();
 
-            // Moves the NoPatient entry to the front; if no name contains it, Find returns null
-            // and a null entry is inserted at index 0.
+            // Moves the NoPatient entry to the front, if there is one.
             string noPatient = Manager.Instance.AllPlayers.Find(fileName => fileName.Contains("NoPatient"));
-            Manager.Instance.AllPlayers.Remove(noPatient);
-            Manager.Instance.AllPlayers.Insert(0, noPatient);
+            if (noPatient != null)
+            {
+                Manager.Instance.AllPlayers.Remove(noPatient);
+                Manager.Instance.AllPlayers.Insert(0, noPatient);
+            }
 
             return Manager.Instance.AllPlayers.Count;
         }//if the tab to populate is the session tab

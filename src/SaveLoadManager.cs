@@ -55,6 +55,8 @@ public class SaveLoadManager : MonoBehaviour
 
     void OnEnable()  //  SaveData gets lodded before any other gameObject calls OnEnable();
     {
+        // A second instance, destroyed in Awake, subscribes to nothing.
+        if (Instance != this) return;
         manager = Manager.Instance;
         // Multicast handlers run in subscription order, so on a player load a new session is
         // created, then the session list is refreshed, then the link name is copied.
@@ -86,7 +88,7 @@ public class SaveLoadManager : MonoBehaviour
 
     private void UpdateLinkMessage()
     {
-        Manager.Instance.clientMessage.Lnk.Nm = Manager.Instance.CurrentPlayer.name;
+        Manager.Instance.clientMessage.Lnk.Nm = Manager.Instance.TempPlayer.name;
     }
 
     private void Awake()
@@ -250,6 +252,8 @@ public class SaveLoadManager : MonoBehaviour
     string debugLogFileName = "";
     string debugLogFilePath = "";
 
+    // Raised from any thread, so one entry at a time.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public void LogDebug(string condition, string stackTrace, LogType type)
     {
         // turn off debuglog logging, it resets filecount and writes remaining data in string to textfile
@@ -640,7 +644,9 @@ public class SaveLoadManager : MonoBehaviour
     public void GetAllCurrentPlayerSessions()
     {
         Session referenceSession = new Session();
-        string playerIDSessionDirectory = GetCurrentPlayerSessionDirectory();
+        // The sessions are those of TempPlayer, whose list is filled: on a load it is the player
+        // just loaded, while CurrentPlayer is still the previous one.
+        string playerIDSessionDirectory = GetPlayerIDSessionDirectory(manager.TempPlayer.ID);
         // The list is created if null and then cleared, so after the call it holds exactly the
         // sessions read from disk, or none if the folder is missing.
         if (manager.TempPlayer.Sessions == null) manager.TempPlayer.Sessions = new List<Session>();

@@ -43,7 +43,8 @@ public class TherapySessionsUI : MonoBehaviour
         }
     }
 
-    void OnDisable()
+    // The listeners are added once in Start, so they are removed when the screen is destroyed.
+    void OnDestroy()
     {
         foreach (var toggle in showWeightSupportToggles)
         {

@@ -44,6 +44,11 @@ public class TherapySummaryScript : MonoBehaviour
         }
     }
 
+    void OnDisable()
+    {
+        Manager.Instance.TempSessionCalculated.RemoveListener(UpdateSessionSummary);
+        SaveLoadManager.Instance.OnLastSessionLoad.RemoveListener(UpdateSessionSummary);
+    }
 
     void Start()
     {

@@ -165,8 +165,9 @@ public class Timer : MonoBehaviour
         //if our finger is down
         if (checkPressedButton.isPressed)
         {
-            // We need to pause timers, when user Intersects
-            State = TimerState.Paused;
+            // We need to pause timers, when user Intersects; an unset timer stays unset
+            if (State != TimerState.NotSet)
+                State = TimerState.Paused;
             
             // Input.mousePosition is used here for touches too.
             mousePosition = Input.mousePosition;

@@ -125,6 +125,15 @@ public class ChartTests : SceneTest
         Assert.Equal(new[] { "03.12-08:05", "01.12-10:30" }, Texts(chart, "Bars", "XValue"));
         Assert.Equal(new[] { "10:30", "01:30" }, Texts(chart, "Bars", "CorrectAmount"));
         Assert.Equal("10:30 min", Texts(chart, "Axis", "YValue")[0]);
+
+        // A chart hidden while it redraws draws again when shown.
+        chart.GetComponent<PopulateAllSessionsChart>().nmbrOfLastSessions = 3;
+        chart.GetComponent<PopulateAllSessionsChart>().UpdateValues();
+        chart.SetActive(false);
+        Frames(1);
+        chart.SetActive(true);
+        Frames(4);
+        Assert.Equal(3, Texts(chart, "Bars", "XValue").Length);
     }
 
     [Fact]
@@ -172,5 +181,13 @@ public class ChartTests : SceneTest
         manager.TempPlayer.SessionDetailsOpt = SessionDetailOptions.NumberOfSteps;
         wide.GetComponent<PopulateCharts>().UpdateValues();
         Assert.True(RunUntil(() => wide.GetComponentsInChildren<XChartBarOneSession>().Count(b => b.GetComponent<RectTransform>().sizeDelta.y == 0) == 5));
+
+        // A session saved after the one charted, with more ticks, is charted in turn, one time label
+        // a minute.
+        Frames(3);
+        manager.CurrentSession = new Session { sessionTime = start.AddMinutes(5), SessionTickDataList = Enumerable.Range(0, 8).Select(i => new Session.SessionTickData { TimeOfRecord = start.AddSeconds(20 * i) }).ToList() };
+        wide.GetComponent<PopulateCharts>().UpdateValues();
+        Assert.True(RunUntil(() => wide.GetComponentsInChildren<XChartBarOneSession>().Length == 8));
+        Assert.Equal(new[] { "00:00", "", "", "01:00", "", "", "02:00", "" }, Texts(wide, "Bars", "XValue"));
     }
 }

@@ -155,6 +155,12 @@ public class PatientTests : SceneTest
         SaveLoadManager.Instance.CreateNewPlayer();
 
         Assert.Equal("0004", manager.TempPlayer.ID);
+
+        // Without a <No Patient> file the list shows the patients there are.
+        File.Delete(Path.Combine(Players, "0000_000_NoPatient.asset"));
+        KeyCodeMap(PlayerTabPrefab(), SessionTabPrefab(), ChartBarPrefab());
+        PopulatePlayersOrSessions list = List(PopulatePlayersOrSessions.tabType.Players, PlayerTabPrefab());
+        Assert.Equal(new[] { "B", "C", "D" }, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Select(t => t.name));
     }
 
     [Fact]
@@ -170,6 +176,8 @@ public class PatientTests : SceneTest
         SaveLoadManager.Instance.LoadPlayer("0001");
         Frames(1);
         Assert.Equal("Bea", manager.TempPlayer.name);
+        Assert.Empty(manager.TempPlayer.Sessions);
+        Assert.Equal("Bea", manager.clientMessage.Lnk.Nm);
         manager.TempPlayer.name = "Changed";
         SaveLoadManager.Instance.DiscardPlayerChanges();
         Assert.Equal("Carl", manager.TempPlayer.name);
@@ -192,7 +200,7 @@ public class PatientTests : SceneTest
         Assert.Equal(new[] { "0000_000_NoPatient.asset", "0001_000_Bea.asset" }, PlayerFiles().Where(f => f.EndsWith(".asset")));
         Assert.Empty(Directory.GetFiles(Path.Combine(Players, "0002_Sessions")));
         Assert.Equal("<No Patient>", manager.TempPlayer.name);
-        Assert.Equal(2, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Length);
+        Assert.Equal(new[] { "<No Patient>", "Bea" }, list.ScrollViewContentGO.GetComponentsInChildren<SelectionTabPlayer>().Select(t => t.name));
     }
 
     [Fact]

@@ -71,6 +71,15 @@ public class TherapyTests : SceneTest
         manager.StopMovement();
         Assert.Equal(TherapySessionState.Paused, manager.TherapySessionState);
         Assert.True(summary.NoDataPanel.activeSelf);
+
+        // A hidden summary takes no session until it is shown again.
+        summary.NoDataPanel.SetActive(false);
+        summary.gameObject.SetActive(false);
+        manager.TempSessionCalculated.Invoke(null);
+        Assert.False(summary.NoDataPanel.activeSelf);
+        summary.gameObject.SetActive(true);
+        manager.TempSessionCalculated.Invoke(null);
+        Assert.True(summary.NoDataPanel.activeSelf);
     }
 
     [Fact]

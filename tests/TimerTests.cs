@@ -84,5 +84,11 @@ public class TimerTests : SceneTest
         Assert.Equal(TimerState.NotSet, dial.State);
         Assert.Equal(TimerState.NotSet, other.State);
         Assert.Equal(0, manager.TempPlayer.timerTime);
+
+        // A press in the middle of an unset dial leaves it unset.
+        button.OnPointerDown(new PointerEventData());
+        Drag(dial, new Vector3(10, 10, 0), true);
+        button.OnPointerUp(new PointerEventData());
+        Assert.Equal(TimerState.NotSet, dial.State);
     }
 }
