@@ -99,9 +99,7 @@ public class HttpManager
         catch (WebException ex)
         {
             Debug.LogException(ex);
-            // A failed request answers null, as the other failures do; an error status's response
-            // is closed.
-            ex.Response?.Close();
+            // A failed request answers null, as the other failures do.
             return null;
         }
         catch (Exception ex)
