@@ -25,9 +25,9 @@ public class AdvancedSettingsPopUp : PopUp
         base.OnApplicationQuit();
     }
 
-    public void OnEnableToggled(bool arg0)
+    public void OnEnableToggled(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             SettingsCanvasGroup.alpha = 1;
             SettingsCanvasGroup.interactable = true;
@@ -42,10 +42,10 @@ public class AdvancedSettingsPopUp : PopUp
 
         // The root toggle takes the state and fires its event only when the states differ, which
         // keeps the two toggles from re-triggering each other endlessly.
-        if (RootEnableToggleSlider.state != arg0)
+        if (RootEnableToggleSlider.state != isOn)
         {
-            RootEnableToggleSlider.state = arg0;
-            RootEnableToggleSlider.OnToggle?.Invoke(arg0);
+            RootEnableToggleSlider.state = isOn;
+            RootEnableToggleSlider.OnToggle?.Invoke(isOn);
         }
     }
 }

@@ -12,9 +12,9 @@ public class CadenceCalculator : RatingValue
     /// Takes the current speed as the real-time value and then updates the averages at this cycle
     /// position.
     /// </summary>
-    public void Update(float speed, int cyclePostion)
+    public void Update(float speed, int cyclePosition)
     {
         this.RTValue = speed;
-        CalcValues(cyclePostion);
+        CalcValues(cyclePosition);
     }
 }

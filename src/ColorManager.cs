@@ -57,10 +57,10 @@ public class ColorManager : MonoBehaviour
         // from the previous scheme.
         SetupColorBlocks();
 
-        GetClientsAndApllyColorTheme();
+        GetClientsAndApplyColorTheme();
     }
 
-    private void GetClientsAndApllyColorTheme()
+    private void GetClientsAndApplyColorTheme()
     {
         // FindObjectsOfTypeAll also returns inactive objects, so hidden panels are themed before
         // they are shown.
@@ -124,9 +124,9 @@ public class ColorManager : MonoBehaviour
                     {
                         tmpInputField.colors = FindAndApplyColorBlock(client);
                     }
-                    else if (client.TryGetComponent(out TMPro.TMP_Dropdown _dropdown))
+                    else if (client.TryGetComponent(out TMPro.TMP_Dropdown tmpDropdown))
                     {
-                        _dropdown.colors = FindAndApplyColorBlock(client);
+                        tmpDropdown.colors = FindAndApplyColorBlock(client);
                     }
                     break;
                 case ColorScheme.ElementType.ToggleSlider:

@@ -9,16 +9,16 @@ using System.Linq;
 /// </summary>
 public class DynamicContractResolver : DefaultContractResolver
 {
-    private readonly string _isString;
+    private readonly string _propertyName;
 
-    public DynamicContractResolver(string isString)
+    public DynamicContractResolver(string propertyName)
     {
-        _isString = isString;
+        _propertyName = propertyName;
     }
 
     protected override IList<Newtonsoft.Json.Serialization.JsonProperty> CreateProperties(Type type, Newtonsoft.Json.MemberSerialization memberSerialization)
     {
         // Only an exact, case-sensitive match of the JSON property name is removed.
-        return base.CreateProperties(type, memberSerialization).Where(p => p.PropertyName != _isString).ToList();
+        return base.CreateProperties(type, memberSerialization).Where(p => p.PropertyName != _propertyName).ToList();
     }
 }

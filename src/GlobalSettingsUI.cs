@@ -124,7 +124,7 @@ public class GlobalSettingsUI : MonoBehaviour
 
             if (timeRemaining <= 0)
             {
-                UpdateFoootplateAndDataPanel(rgCntrl);
+                UpdateFootplateAndDataPanel(rgCntrl);
                 timeRemaining = updateTime;
             }
         }
@@ -149,7 +149,7 @@ public class GlobalSettingsUI : MonoBehaviour
         }
     }
 
-    private void UpdateFoootplateAndDataPanel(RGaitController rgCntrl)
+    private void UpdateFootplateAndDataPanel(RGaitController rgCntrl)
     {
         ClientMessage.text =  Manager.Instance.ClientMessageString;
 

@@ -199,17 +199,17 @@ public class Manager : MonoBehaviour
         OnLocaleChanged?.Invoke();
     }
 
-    private void StatusCodeChangedHandler( int arg0 )
+    private void StatusCodeChangedHandler( int statusCode )
     {
-        Debug.Log( $"Status Code changed: {arg0}" );
+        Debug.Log( $"Status Code changed: {statusCode}" );
 
     }
 
-    private void ErrorCodeChangedHandler( int arg0 )
+    private void ErrorCodeChangedHandler( int errorCode )
     {
-        Debug.Log( $"Error Code changed: {arg0}" );
+        Debug.Log( $"Error Code changed: {errorCode}" );
 
-        OnErrorCodeChanged?.Invoke( arg0 );
+        OnErrorCodeChanged?.Invoke( errorCode );
     }
 
     private void ConnectionStateChangedHandler( ConnectionState connectionState )

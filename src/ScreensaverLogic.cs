@@ -23,14 +23,14 @@ public class ScreensaverLogic : MonoBehaviour
         errorMessageDisplayed = false;
         timer = MinutesTillScreensaver;
         manager = Manager.Instance;
-        manager.OnErrorCodeChanged.AddListener(ErroCodeChanged);
+        manager.OnErrorCodeChanged.AddListener(ErrorCodeChanged);
     }
 
-    private void ErroCodeChanged(int arg0)
+    private void ErrorCodeChanged(int errorCode)
     {
         // A nonzero error code hides the screensaver and stops the countdown until the code
         // returns to 0.
-        if(arg0 != 0)
+        if(errorCode != 0)
         {
             timer = MinutesTillScreensaver;
             ScreensaverCanvas.SetActive(false);

@@ -125,15 +125,15 @@ public class SelectionTabPlayer : MonoBehaviour
         // GameObject.Find only finds active objects, so the popup is hidden through its
         // CanvasGroup instead of being deactivated.
         var popUp = GameObject.Find("EditPatientPopUp");
-        var temp = popUp != null ? popUp.GetComponent<CanvasGroup>() : null;
-        if (temp == null)
+        var canvasGroup = popUp != null ? popUp.GetComponent<CanvasGroup>() : null;
+        if (canvasGroup == null)
         {
             Debug.LogWarning("Did not find PatientSettingsCanvasTopPanel, please make sure the Gameobject is in the Scene", gameObject);
             return;
         }
-        temp.alpha = 1;
-        temp.interactable = true;
-        temp.blocksRaycasts = true;
+        canvasGroup.alpha = 1;
+        canvasGroup.interactable = true;
+        canvasGroup.blocksRaycasts = true;
     }
     public void SetParentPanelActive(bool active)
     {

@@ -178,7 +178,7 @@ public class Timer : MonoBehaviour
             if(!CheckIfScreenPositionIsInRectTransformCircle(mousePosition,TimerDeadZoneRect)){
                 timerPosition = transform.position;
 
-                localPosition = (Vector2)mousePosition - (Vector2)timerPosition;
+                localPosition = mousePosition - timerPosition;
                 //calculate our angle
                 degree = Vector2.SignedAngle(Vector2.up, localPosition);
 
@@ -197,14 +197,14 @@ public class Timer : MonoBehaviour
                     // old position.
                     lastDegree = degree;
                 }
-                float p = Mathf.Abs(Mathf.DeltaAngle(0, degree));
+                float distanceToTop = Mathf.Abs(Mathf.DeltaAngle(0, degree));
                 // The two signs differ only when the drag crosses the top: from 355 to 5,
                 // DeltaAngle is +10 but the difference is -350, so the arm stays at 355 and then
                 // snaps to 360 because 5 lies within snapZone.
                 if(Mathf.Sign(Mathf.DeltaAngle(lastDegree, degree)) != Mathf.Sign(degree-lastDegree))
                 {
                     degree = lastDegree;
-                    if(p <= snapZone)
+                    if(distanceToTop <= snapZone)
                     {
                         if(degree > 180)
                         {

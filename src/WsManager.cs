@@ -57,7 +57,7 @@ public class WsManager
             };
             ws.OnMessage += (sender,e) =>
             {
-                OnMessageRecieve(e.Data);
+                OnMessageReceive(e.Data);
             };
             Debug.Log("Try to connect to websocket: ");
             ws.Connect();
@@ -82,7 +82,7 @@ public class WsManager
     /// Every received status triggers exactly one reply, so the client sends only as often as the
     /// device does. Handlers run off the Unity main thread.
     /// </summary>
-    private void OnMessageRecieve(string jsonstring)
+    private void OnMessageReceive(string jsonstring)
     {
         // A key-code message from the device goes to the key-code queue; status frames go on below.
         if (jsonstring.Contains("\"KeyCodeID\""))

@@ -53,15 +53,15 @@ public class XChartBarAllSessions : MonoBehaviour
     public void OpenSessionDetailsPanel()
     {
         //find SessionDetailsPanel GO and open it. This Panel shows all session details of the current chosen session
-        var temp = GameObject.Find("SessionGraphCanvases");
-        if (temp != null)
+        var sessionGraphCanvases = GameObject.Find("SessionGraphCanvases");
+        if (sessionGraphCanvases != null)
         {
             // GetChild throws when there are no children, so the null check does not cover that
             // case.
-            var ggObject = temp.transform.GetChild(0);
-            if (ggObject != null)
+            var sessionDetailsPanel = sessionGraphCanvases.transform.GetChild(0);
+            if (sessionDetailsPanel != null)
             {
-                ggObject.gameObject.SetActive(true);
+                sessionDetailsPanel.gameObject.SetActive(true);
             }
             else
             {
