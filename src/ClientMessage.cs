@@ -96,7 +96,7 @@ public class ClientMessage
         // Accepts 0-8 although the summary lists only six values.
         if (value < 0 || value > 8)
         {
-            throw new System.ArgumentOutOfRangeException("value must be between 0-8"); ;
+            throw new System.ArgumentOutOfRangeException("value must be between 0-8");
         }
         DPad[0] = value;
     }

@@ -38,8 +38,7 @@ public static class GenericUtilities
         {
             using (StreamReader inputFile = new StreamReader(Application.persistentDataPath + "/SaveData/" + FileName + ".asset"))
             {
-                var temp = JsonConvert.DeserializeObject<T>(inputFile.ReadToEnd());
-                return temp;
+                return JsonConvert.DeserializeObject<T>(inputFile.ReadToEnd());
             }
         }
         return default(T);

@@ -224,12 +224,10 @@ public class PopulateAllSessionsChart : MonoBehaviour
 
     private void AssignAllSessionXValues(int i)
     {
-        List<Session> sessionsToShow = SessionsToDisplay;
-        DateTime localTime = sessionsToShow[i].sessionTime;
+        DateTime localTime = SessionsToDisplay[i].sessionTime;
 
         // Label format is day.month-hour:minute, e.g. 07.03-14:05.
-        string dateTimeSession = localTime.Day.ToString("00") + "." + localTime.Month.ToString("00") + "-" + localTime.Hour.ToString("00") + ":" + localTime.Minute.ToString("00");
-        barXDescription = dateTimeSession;
+        barXDescription = localTime.Day.ToString("00") + "." + localTime.Month.ToString("00") + "-" + localTime.Hour.ToString("00") + ":" + localTime.Minute.ToString("00");
 
         if (propertyName == "")
         {
@@ -238,7 +236,7 @@ public class PopulateAllSessionsChart : MonoBehaviour
             return;
         }
 
-        dynamic value = sessionsToShow[i].GetType().GetField(propertyName).GetValue(sessionsToShow[i]);
+        dynamic value = SessionsToDisplay[i].GetType().GetField(propertyName).GetValue(SessionsToDisplay[i]);
 
         // Timespan can only be cast to string explicitly
         if (value is TimeSpan)

@@ -387,7 +387,7 @@ public class PopulateCharts : MonoBehaviour
         if (!Single.IsNaN(XPrefabParentObject.GetComponent<RectTransform>().rect.height / maxValue * value))
         {
             // Calculate pixels per ms, then multiply by ms - adds extra space to be not compare for example one 9k and one 1k but with 1 ms nothing
-            barHeight = XPrefabParentObject.GetComponent<RectTransform>().rect.height / (float)maxValue * (float)value;
+            barHeight = XPrefabParentObject.GetComponent<RectTransform>().rect.height / maxValue * (float)value;
         } else
         {
             barHeight = 0;
@@ -432,28 +432,26 @@ public class PopulateCharts : MonoBehaviour
 
         TimeSpan middleTimeOfBars = new TimeSpan(((sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord) + (sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord)).Ticks / 2);
 
-        TimeSpan temp = new TimeSpan((sessionData[i].TimeOfRecord - sessionData[Math.Max(i - 1, 0)].TimeOfRecord).Ticks);
-        float tickDifferenceInMilliseconds = (float)temp.TotalMilliseconds;
+        float tickDifferenceInMilliseconds = (float)(sessionData[i].TimeOfRecord - sessionData[Math.Max(i - 1, 0)].TimeOfRecord).TotalMilliseconds;
 
 
-        temp = new TimeSpan((sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord).Ticks);
-        float XValueTimePassedInMilliseconds = (float)temp.TotalMilliseconds;
+        float XValueTimePassedInMilliseconds = (float)(sessionData[i].TimeOfRecord - currentSession.SessionTickDataList[0].TimeOfRecord).TotalMilliseconds;
 
         // Check if tick in milliseconds has passed one Minute since the bar before; the first bar
         // starts the count
         if(i == 0 || ((Int32)XValueTimePassedInMilliseconds % 60000) < tickDifferenceInMilliseconds)
         {
-            XValue = ((int)middleTimeOfBars.TotalMinutes).ToString("00") + ":" + middleTimeOfBars.Seconds.ToString("00"); ;
+            XValue = ((int)middleTimeOfBars.TotalMinutes).ToString("00") + ":" + middleTimeOfBars.Seconds.ToString("00");
         }
         else
         {
             XValue = "";
         }
 
-        if (!Single.IsNaN(XPrefabParentObject.GetComponent<RectTransform>().rect.height / (float)maxValue * (float)value))
+        if (!Single.IsNaN(XPrefabParentObject.GetComponent<RectTransform>().rect.height / maxValue * (float)value))
         {
             // Calculate pixels per ms, then multiply by ms - adds extra space to be not compare for example one 9k and one 1k but with 1 ms nothing
-            barHeight = XPrefabParentObject.GetComponent<RectTransform>().rect.height / (float)maxValue * (float)value;
+            barHeight = XPrefabParentObject.GetComponent<RectTransform>().rect.height / maxValue * (float)value;
         }
         else
         {

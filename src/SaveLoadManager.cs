@@ -435,7 +435,7 @@ public class SaveLoadManager : MonoBehaviour
                         Debug.LogWarning(args.ErrorContext.Error.Message);
                         args.ErrorContext.Handled = true;
                     }
-                }); ;
+                });
                 yield return manager.TempPlayer;
 
                 if (ID == "0000")
@@ -663,8 +663,7 @@ public class SaveLoadManager : MonoBehaviour
 
                 if (onlyName.Contains(onlyName))
                 {
-                    string jsonString = "";
-                    jsonString = File.ReadAllText(file);
+                    string jsonString = File.ReadAllText(file);
                     Manager.Instance.TempPlayer.Sessions.Add
                         (new Session(JsonConvert.DeserializeObject<Session>(jsonString, new JsonSerializerSettings()
                         {

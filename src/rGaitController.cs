@@ -528,16 +528,16 @@ public class Sensors
 
     public void UpdateSensors( List<float> Sens )
     {
-        LeftFootPosX     = (float) Sens[0];
-        RightFootPosX                  = ( float ) Sens[ 1 ];
-        Drive2Pos                      = ( float ) Sens[ 2 ];
-        Drive3PelvisPos                = ( float ) Sens[ 3 ];
-        StepLengthLeft                 = ( float ) Sens[ 4 ];
-        StepLengthRight                = ( float ) Sens[ 5 ];
-        Drive6Pos                      = ( float ) Sens[ 6 ];
-        Drive7Pos                      = ( float ) Sens[ 7 ];
-        PatientWeight                  = ( float ) Sens[ 8 ];
-        WeightSupport                  = ( float ) Sens[ 9 ];
+        LeftFootPosX     = Sens[0];
+        RightFootPosX                  = Sens[ 1 ];
+        Drive2Pos                      = Sens[ 2 ];
+        Drive3PelvisPos                = Sens[ 3 ];
+        StepLengthLeft                 = Sens[ 4 ];
+        StepLengthRight                = Sens[ 5 ];
+        Drive6Pos                      = Sens[ 6 ];
+        Drive7Pos                      = Sens[ 7 ];
+        PatientWeight                  = Sens[ 8 ];
+        WeightSupport                  = Sens[ 9 ];
         // Sens must hold at least 24 values: 10 scalars, then 7 left and 7 right footplate loads.
         LeftFootplateLoads             = Sens.GetRange( 10, 7 ).ToArray(); 
         RightFootplateLoads            = Sens.GetRange( 17, 7 ).ToArray();
